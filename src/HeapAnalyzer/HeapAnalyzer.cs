@@ -1,7 +1,7 @@
 using System;
 
 namespace HeapAnalyzer {
-  public static class HeapAnalyzer {
+  public static class HeapAnalyzerPaths {
     /// <summary>
     /// Expanded once when the type is first used; later changes to APPDATA are not picked up.
     /// </summary>

@@ -30,6 +30,7 @@ namespace HeapAnalyzer
       {
         targetsWithCALId = new List<string>();
       }
+      internal Process NewProcess() { return new Process(); }
       public List<string> HeapDumpFiles
       {
         get
@@ -37,7 +38,7 @@ namespace HeapAnalyzer
           // Returns bare file names, not full paths; the list is a fresh copy each call, so
           // callers can modify it freely.
           return new List<string>(
-                                          System.IO.Directory.EnumerateFiles(HeapAnalyzer.DumpDirectory, "*.*")
+                                          System.IO.Directory.EnumerateFiles(HeapAnalyzerPaths.DumpDirectory, "*.*")
                                           .Select(x => System.IO.Path.GetFileName(x))
                                          );
 
@@ -53,11 +54,11 @@ namespace HeapAnalyzer
           {
               // Double quotes are stripped from the file name so it cannot close the quoted path
               // early.
-              proc.StartInfo.Arguments = " /select,\"" + HeapAnalyzer.DumpDirectory + @"\" + selectedFile.Replace("\"", "") + @"""";
+              proc.StartInfo.Arguments = " /select,\"" + HeapAnalyzerPaths.DumpDirectory + @"\" + selectedFile.Replace("\"", "") + @"""";
           }
           else
           {
-              proc.StartInfo.Arguments = " /root,\"" + HeapAnalyzer.DumpDirectory + @"""";
+              proc.StartInfo.Arguments = " /root,\"" + HeapAnalyzerPaths.DumpDirectory + @"""";
           }
           return proc.Start();
       }

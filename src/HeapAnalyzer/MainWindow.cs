@@ -1115,7 +1115,7 @@ namespace HeapAnalyzer {
                     // month-day_hour-minute-second stamp, plus ".csv". Two dumps of one target in
                     // the same second share a name.
                     this.newDumpFileName = trimmedTarget + "_" + DateTime.Now.ToString("MMMdd_HHmmss") + ".csv";
-                    string dumpPath = HeapAnalyzer.DumpDirectory + "\\" + this.newDumpFileName;
+                    string dumpPath = HeapAnalyzerPaths.DumpDirectory + "\\" + this.newDumpFileName;
                     // WalkHeap reports progress through this delegate while it writes the CSV at
                     // dumpPath.
                     HeapDbgFunctions.HeapDbg_ProgressUpdate heapDbgProgress = new HeapDbgFunctions.HeapDbg_ProgressUpdate(new EventBindings2.ProgressReportHandler(this).Invoke);
@@ -1198,7 +1198,7 @@ namespace HeapAnalyzer {
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Hidden;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchBox.Text = "";
                         string path = SeqModule.Head<string>((IEnumerable<string>)Directory
-                            .EnumerateFiles(HeapAnalyzer.DumpDirectory, selectedDump));
+                            .EnumerateFiles(HeapAnalyzerPaths.DumpDirectory, selectedDump));
                         Log.Debug.Invoke("Selected heapdump " + selectedDump);
                         string[] lines = SeqModule
                             .ToArray<string>((IEnumerable<string>)System.IO.File.ReadAllLines(path));
@@ -1392,7 +1392,7 @@ namespace HeapAnalyzer {
                 // The second dump is found by its list name, used as a search pattern in the dump
                 // directory. Head throws if the file has gone, and the catch handles that.
                 string path = SeqModule.Head<string>((IEnumerable<string>)Directory
-                    .EnumerateFiles(HeapAnalyzer.DumpDirectory, heapdump2));
+                    .EnumerateFiles(HeapAnalyzerPaths.DumpDirectory, heapdump2));
                 HeapDump secondDump = new HeapDump(path);
                 secondDump.CompareDumpsTables<Unit>(null);
                 this.tagCompareTable = this.CompareAggTable(firstTagTable, secondDump.tagAggStatsTable);
@@ -1636,7 +1636,7 @@ namespace HeapAnalyzer {
             watcher.Filter = "*.csv";
             // Path must be set before EnableRaisingEvents. Only *.csv files in the dump directory
             // cause refreshes.
-            watcher.Path = HeapAnalyzer.DumpDirectory;
+            watcher.Path = HeapAnalyzerPaths.DumpDirectory;
             CommonExtensions
                 .AddToObservable<System.IO.FileSystemEventArgs>(
                     RuntimeHelpers.CreateEvent<System.IO.FileSystemEventHandler, System.IO.FileSystemEventArgs>(
@@ -1814,7 +1814,7 @@ namespace HeapAnalyzer {
                 // The name uses month abbreviation, day and 24-hour time to the second, so two
                 // imports in the same second get the same name.
                 string importFileName = "Imported_Dump_" + DateTime.Now.ToString("MMMdd_HHmmss") + ".csv";
-                string importPath = HeapAnalyzer.DumpDirectory + "\\" + importFileName;
+                string importPath = HeapAnalyzerPaths.DumpDirectory + "\\" + importFileName;
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(importPath);
                 // The "=" in this message is what messageHandlerForBckGrndThread splits on to
                 // remember the new file's name.
@@ -2216,7 +2216,7 @@ namespace HeapAnalyzer {
         internal void ImportLog_ButtonClicked<T>(T unit)
         {
             int calIdForCurrentSelectedTarget = this.getCALIdForCurrentSelectedTarget<Unit>(null);
-            string appDirectory = HeapAnalyzer.AppDirectory;
+            string appDirectory = HeapAnalyzerPaths.AppDirectory;
             if (calIdForCurrentSelectedTarget != -1)
             {
                 uint calId = Convert.ToUInt32(calIdForCurrentSelectedTarget);
@@ -2226,7 +2226,7 @@ namespace HeapAnalyzer {
                 // The local folder is named after the text before the first '_'. "Dev_[12]" is
                 // copied into AppDirectory\Dev.
                 string targetName = selectedTarget.Trim().Split('_')[0];
-                string destPath = HeapAnalyzer.AppDirectory + "\\" + targetName;
+                string destPath = HeapAnalyzerPaths.AppDirectory + "\\" + targetName;
                 int copyResult = (int)CalFunctions.CopyDirFromTarget(calId, "fs:/sys/mod/heapstatisticsagent", destPath, true,
                     (CalFunctions.ConnectAL_ProgressCallback)null, IntPtr.Zero);
                 if (copyResult == 0)

@@ -1,0 +1,40 @@
+using System.Linq;
+using HeapDbgHelper.interop;
+using Microsoft.FSharp.Core;
+using Xunit;
+
+namespace HeapAnalyzer.Tests {
+  public class TargetTests {
+    [Fact]
+    public void ListTargetsNamesTheTargetAndKeepsItsCalId() {
+      HeapDumpManager.DumpManager manager = HeapDumpManager._instance;
+      Assert.Equal(new[] { "SimPhone_[5A3C-0001]" }, manager.ListTargets());
+      string entry = Assert.Single(manager.targetsWithCALId);
+      Assert.Equal("1 | SimPhone_[5A3C-0001]", entry);
+      // MainWindow.getCalIdFromTargetName keeps the text before the character ahead of '|'.
+      Assert.Equal(1, System.Convert.ToInt32(entry.Substring(0, entry.IndexOf('|') - 1)));
+    }
+
+    [Fact]
+    public void LogReachesTheRegisteredCallbackAndTheFile() {
+      string got = null;
+      Log.Register.Invoke(FSharpFunc<string, Unit>.FromConverter(line => { got = line; return null; }));
+      try {
+        Log.Debug.Invoke("a line for the log window");
+        Assert.Equal("a line for the log window", got);
+        string file = System.Environment.ExpandEnvironmentVariables("%TEMP%\\heapanalyzer_log.txt");
+        Assert.Contains("a line for the log window", System.IO.File.ReadAllLines(file));
+      } finally {
+        TestEnv.Init();
+      }
+    }
+
+    [Fact]
+    public void SettingsWrittenToTheTargetAreReadBack() {
+      Assert.Equal(0, HeapDbgFunctions.SetConfigSettings(TestEnv.Target, "memoryFence/memoryFencePattern", "0xAB"));
+      int value = 0;
+      Assert.Equal(0, HeapDbgFunctions.GetConfigSettings(TestEnv.Target, "memoryFence/memoryFencePattern", ref value));
+      Assert.Equal(0xAB, value);
+    }
+  }
+}

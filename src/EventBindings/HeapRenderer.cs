@@ -223,6 +223,9 @@ namespace EventBindings {
     internal class PropertyBySizeFiller : FSharpFunc<PropertyBySize, Unit> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public HeapDump @this;
+      internal PropertyBySizeFiller(HeapDump @this) {
+        this.@this = @this;
+      }
       public override Unit Invoke(PropertyBySize hn) {
         // Total bytes for the property come from the nodes whose property equals hn.property;
         // modname is looked up separately by the same value treated as a context id.
@@ -514,6 +517,10 @@ namespace EventBindings {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public HeapDump @this;
       public FSharpMap<string, IEnumerable<HeapNode>> partition;
+      internal AggregateTotalSizeSetter(HeapDump @this, FSharpMap<string, IEnumerable<HeapNode>> partition) {
+        this.@this = @this;
+        this.partition = partition;
+      }
       public override Unit Invoke(AggregateStatsOnProperty hn) {
         HeapDump heapDump = this.@this;
         int num;

@@ -47,8 +47,77 @@ public partial class HeapDump  {
   internal Microsoft.FSharp.Collections.FSharpMap<HeapNodeType, System.Windows.Media.Color>
   colorMap;
 
+  /// <summary>
+  /// Reads the dump CSV at path: every row that starts with "0x" and has an address is a node.
+  /// </summary>
+  public HeapDump(string path) {
+    heapNodes = Microsoft.FSharp.Collections.SeqModule.ToArray<HeapNode>(
+      Microsoft.FSharp.Collections.SeqModule.Filter<HeapNode>(new EventBindings.HeapRenderer.NodeHasAddress(),
+        Microsoft.FSharp.Collections.SeqModule.Map<string, HeapNode>(new EventBindings.HeapRenderer.LineToHeapNode(),
+          Microsoft.FSharp.Collections.SeqModule.Filter<string>(new EventBindings.HeapRenderer.LineStartsWithHex(),
+            System.IO.File.ReadLines(path)))));
+    firstNode = heapNodes[0];
+    HeapNode lastNode = heapNodes[heapNodes.Length - 1];
+    rawSize = lastNode.addressInt + Microsoft.FSharp.Core.LanguagePrimitives.ParseInt32(lastNode.GetField(lastNode.row, 6)) - firstNode.addressInt;
+    partitions = Microsoft.FSharp.Collections.MapModule.OfSeq<HeapNodeType, System.Collections.Generic.IEnumerable<HeapNode>>(
+      Microsoft.FSharp.Collections.SeqModule.GroupBy<HeapNode, HeapNodeType>(new EventBindings.HeapRenderer.NodeToNodeType(), heapNodes));
+    System.Collections.Generic.IEnumerable<HeapNode> allocatedNodes = nodesOfType(HeapNodeType.Allocated);
+    propPartition = Microsoft.FSharp.Collections.MapModule.OfSeq<string, System.Collections.Generic.IEnumerable<HeapNode>>(
+      Microsoft.FSharp.Collections.SeqModule.GroupBy<HeapNode, string>(new EventBindings.HeapRenderer.NodeContextIdSelector(), allocatedNodes));
+    // Module names come from owners that are module files ("fs:..."), the first one per context id.
+    contextIdMapDistinct = Microsoft.FSharp.Collections.SeqModule.ToArray<ContextIdModName>(
+      Microsoft.FSharp.Collections.SeqModule.DistinctBy<ContextIdModName, string>(new EventBindings.HeapRenderer.ContextIdModNameToContextId(),
+        Microsoft.FSharp.Collections.SeqModule.Map<HeapNode, ContextIdModName>(new EventBindings.HeapRenderer.NodeToContextIdModName(),
+          Microsoft.FSharp.Collections.SeqModule.Filter<HeapNode>(new EventBindings.HeapRenderer.NodeOwnerIsFs(), heapNodes))));
+
+    freeNodesTable = Microsoft.FSharp.Collections.ArrayModule.SortBy<NodeBySize, double>(new EventBindings.HeapRenderer.NodeBySizeToSize(),
+      makeNodeSizeTable(nodesOfType(HeapNodeType.Free)));
+    allocatedNodesTable = Microsoft.FSharp.Collections.ArrayModule.SortBy<NodeBySize, double>(new EventBindings.HeapRenderer.NodeBySizeToSize(),
+      makeNodeSizeTable(allocatedNodes));
+    Microsoft.FSharp.Core.FSharpFunc<NodeBySize, double> totalOfSize =
+      Microsoft.FSharp.Core.FSharpFunc<NodeBySize, double>.FromConverter(x => x.size * (double)x.count);
+    if (freeNodesTable.Length > 0)
+      Microsoft.FSharp.Collections.ArrayModule.Iterate<NodeBySize>(new EventBindings.HeapRenderer.FreeNodePercentSetter(
+        Microsoft.FSharp.Collections.ArrayModule.MaxBy<NodeBySize, double>(totalOfSize, freeNodesTable)), freeNodesTable);
+    if (allocatedNodesTable.Length > 0)
+      Microsoft.FSharp.Collections.ArrayModule.Iterate<NodeBySize>(new EventBindings.HeapRenderer.AllocNodePercentSetter(
+        Microsoft.FSharp.Collections.ArrayModule.MaxBy<NodeBySize, double>(totalOfSize, allocatedNodesTable)), allocatedNodesTable);
+    topTenFreeNodeSizes = Microsoft.FSharp.Collections.ArrayModule.Truncate<double>(10, Microsoft.FSharp.Collections.ArrayModule.Reverse<double>(
+      Microsoft.FSharp.Collections.ArrayModule.Map<NodeBySize, double>(new EventBindings.HeapRenderer.NodeBySizeToSize(), freeNodesTable)));
+
+    Tuple<double, double> free = countAndSize(freeNodesTable);
+    numFreeNodes = free.Item1;
+    totalFree = free.Item2;
+    totalSystem = countAndSize(allocatedNodesTable).Item2;
+    totalActualSize = totalFree + totalSystem;
+
+    propTable = Microsoft.FSharp.Collections.SeqModule.ToArray<PropertyBySize>(
+      Microsoft.FSharp.Collections.SeqModule.Map<Tuple<string, int>, PropertyBySize>(new EventBindings.HeapRenderer.TupleToPropertyBySize(),
+        Microsoft.FSharp.Collections.SeqModule.CountBy<HeapNode, string>(new EventBindings.HeapRenderer.NodeToContextId(), allocatedNodes)));
+    Microsoft.FSharp.Collections.ArrayModule.Iterate<PropertyBySize>(new EventBindings.HeapRenderer.PropertyBySizeFiller(this), propTable);
+
+    generalStatsTable = Microsoft.FSharp.Collections.ArrayModule.Map<Tuple<string, double>, GeneralStatsNode>(
+      new EventBindings.HeapRenderer.TupleToGeneralStatsNode(), new Tuple<string, double>[] {
+        new Tuple<string, double>("Heap Size (bytes)", totalActualSize),
+        new Tuple<string, double>("Heap Nodes", heapNodes.Length),
+        new Tuple<string, double>("Free Nodes", numFreeNodes),
+        new Tuple<string, double>("Free Size (bytes)", totalFree),
+        new Tuple<string, double>("Allocated Size (bytes)", totalSystem),
+        new Tuple<string, double>("Largest Free Node (bytes)", topTenFreeNodeSizes.Length > 0 ? topTenFreeNodeSizes[0] : 0) });
+  }
+
+  /// <summary>
+  /// The bytes of the nodes given, from each node's size field.
+  /// </summary>
+  internal int findSizeToPropTable(System.Collections.Generic.IEnumerable<HeapNode> nodes) {
+    return System.Linq.Enumerable.Sum(nodes, new EventBindings.HeapRenderer.NodeSizeParser().Invoke);
+  }
+
   internal System.Windows.Media.Imaging.BitmapSource
      MakeBitMap(int width, int height) {
+    colorMap = Microsoft.FSharp.Collections.MapModule.OfArray(new[] {
+      new Tuple<HeapNodeType, System.Windows.Media.Color>(HeapNodeType.Free, System.Windows.Media.Colors.LimeGreen),
+      new Tuple<HeapNodeType, System.Windows.Media.Color>(HeapNodeType.Allocated, System.Windows.Media.Colors.Red) });
     int size = width * height;
     // Heap bytes covered by one pixel. For 600 x 600 = 360000 pixels and a totalActualSize of
     // 3600000, each pixel stands for 10 bytes.

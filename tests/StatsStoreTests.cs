@@ -87,5 +87,90 @@ namespace HeapAnalyzer.Tests {
       Assert.Equal(new[] { "16,1,1,16,16" }, Rows(Assert.Single(buckets.bucketsInfoCollection)));
       Assert.Contains("Warning! Mising column headers.", TestEnv.Logged);
     }
+
+    static string Export(System.Action<string> export, string name) {
+      string file = System.IO.Path.Combine(TestEnv.Root, name);
+      export(file);
+      return file;
+    }
+
+    [Fact]
+    public void TotalHeapIsReadFromTheTargetExportedAndImported() {
+      HeapStats.HeapStatsStore store = new HeapStats.HeapStatsStore();
+      HeapStats.HeapStatEntry entry = store.GetCurrentHeapStats(TestEnv.Target);
+      Assert.Equal(new uint[] { 32768, 16352, 21088 }, new[] { entry.TotalHeap, entry.MaxFreeNode, entry.FreeHeap });
+      store.heapStatCollection.Add(entry);
+      store.AddHeapStatsEntry(4096, 512, 1024, "2026-12-14 10:20:30");
+
+      string file = Export(store.Export, "total.csv");
+      HeapStats.HeapStatsStore imported = new HeapStats.HeapStatsStore();
+      imported.Import(file);
+      Assert.Equal(store.heapStatCollection.Select(e => e.TotalHeap + "," + e.MaxFreeNode + "," + e.FreeHeap + "," + e.TimeStamp),
+                   imported.heapStatCollection.Select(e => e.TotalHeap + "," + e.MaxFreeNode + "," + e.FreeHeap + "," + e.TimeStamp));
+      Assert.Equal(50, imported.heapStatCollection[1].HeapFragIndexInPercent);
+    }
+
+    [Fact]
+    public void IsHeapLogTellsATotalHeapFileFromASplitHeapOne() {
+      HeapStats.HeapStatsStore total = new HeapStats.HeapStatsStore();
+      SplitHeapStats.SplitHeapStatsStore split = new SplitHeapStats.SplitHeapStatsStore();
+      split.AddSplitHeapStatsEntry(1, 2, 3, 4, 5, 6, "2026-12-14 10:20:30");
+      Assert.True(total.IsHeapLog(Export(total.Export, "total-kind.csv")));
+      Assert.False(total.IsHeapLog(Export(split.Export, "split-kind.csv")));
+    }
+
+    [Fact]
+    public void PageHeapIsReadFromTheTargetAddedFromTheLogExportedAndImported() {
+      PageHeapStats.PageHeapStatCollector store = new PageHeapStats.PageHeapStatCollector();
+      PageHeapStats.PageHeapStatEntry entry = store.GetCurrentPageHeapStats(TestEnv.Target);
+      Assert.Equal(new uint[] { 12288, 16384 }, new[] { entry.nContFree, entry.nTotalFree });
+      store.PageHeapStatCollection.Add(entry);
+      store.AddPageHeapEntry(4096, 8192, "2026-12-14 10:20:30");
+      Assert.Equal(50, store.PageHeapStatCollection[1].PageHeapFragIndexInPercent);
+
+      PageHeapStats.PageHeapStatCollector imported = new PageHeapStats.PageHeapStatCollector();
+      imported.Import(Export(store.Export, "page.csv"));
+      Assert.Equal(store.PageHeapStatCollection.Select(e => e.nContFree + "," + e.nTotalFree + "," + e.currentTime),
+                   imported.PageHeapStatCollection.Select(e => e.nContFree + "," + e.nTotalFree + "," + e.currentTime));
+    }
+
+    static string[] Runs(ModuleMemStats.ModuleStatsStore store) {
+      return store.CollRunningModuleMemStats.Select(run => string.Join(";", run.CollMUPCE.Select(m => m.ClassId + " " + m.ModuleName + " " + m.MemUsage))).ToArray();
+    }
+
+    [Fact]
+    public void ModuleMemoryIsReadFromTheTargetAddedFromTheLogExportedAndImported() {
+      ModuleMemStats.ModuleStatsStore store = new ModuleMemStats.ModuleStatsStore();
+      store.GetAndAddCurrentModuleMemStats(TestEnv.Target);
+      store.AddMemClassEntryFromLog(new[] { "APPLET 0x1004000 fs:/mod/clock/clock.mod: 100/256 bytes " }, "2026-12-14 10:20:30");
+      Assert.Equal(new[] { "0x1001000 fs:/mod/shell/shell.mod 128;0x1002000 fs:/mod/browser/browser.mod 1280;0x1003000 fs:/mod/media/media.mod 8192",
+                           "0x1004000 fs:/mod/clock/clock.mod 256" }, Runs(store));
+      Assert.Equal(new System.DateTime(2026, 12, 14, 10, 20, 30), store.CollRunningModuleMemStats[1].currentTime);
+
+      ModuleMemStats.ModuleStatsStore imported = new ModuleMemStats.ModuleStatsStore();
+      imported.Import(Export(store.Export, "modules.csv"));
+      Assert.Equal(Runs(store), Runs(imported));
+    }
+
+    [Fact]
+    public void StoreErrorPathsAreLoggedAndSkipped() {
+      ModuleMemStats.ModuleStatsStore modules = new ModuleMemStats.ModuleStatsStore();
+      modules.AddMemClassEntryFromLog(new[] { "APPLET 0x1004000", "APPLET 0x1005000 fs:/mod/a/a.mod: 1/2 bytes" }, "2026-12-14 10:20:30");
+      Assert.Equal(new[] { "0x1005000 fs:/mod/a/a.mod 2" }, Runs(modules));
+      Assert.Contains(TestEnv.Logged, l => l.EndsWith("while reading module stats: APPLET 0x1004000"));
+      modules.GetAndAddCurrentModuleMemStats(7);
+      Assert.Single(modules.CollRunningModuleMemStats);
+      Assert.Contains("ModuleMemStats!GetAndAddCurrentModuleMemStats:: Library returned: 2", TestEnv.Logged);
+      modules.Import(TestEnv.File("modules-short.csv", "0x1,fs:/mod/a/a.mod,5,2026-12-14 10:20:30", "0x2,fs:/mod/b/b.mod"));
+      Assert.Equal(new[] { "0x1 fs:/mod/a/a.mod 5" }, Runs(modules));
+      Assert.Contains("Incorrect data format for importing module memory stats.", TestEnv.Logged);
+
+      HeapStats.HeapStatsStore total = new HeapStats.HeapStatsStore();
+      Assert.Equal(-1, total.GetCurrentHeapStats(7).nCAL_ID);
+      total.Import(TestEnv.File("total-short.csv", "Total Heap (Bytes),Time Stamp", "1,2,3,2026-12-14 10:20:30", "1,2"));
+      Assert.Equal(3u, Assert.Single(total.heapStatCollection).FreeHeap);
+      Assert.Contains("Warning! Mising column headers.", TestEnv.Logged);
+      Assert.Contains("Incorrect data format for importing heap stats.", TestEnv.Logged);
+    }
   }
 }

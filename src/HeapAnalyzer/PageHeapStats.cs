@@ -109,6 +109,13 @@ namespace HeapAnalyzer
                 return object1;
             }
 
+            public void AddPageHeapEntry(uint maxFree, uint totalFree, string timeStamp)
+            {
+                PageHeapStatEntry entry = new PageHeapStatEntry(maxFree, totalFree, 0);
+                entry.SetTimeStamp(timeStamp);
+                PageHeapStatCollection.Add(entry);
+            }
+
             public void Export( string fileName)
             {
                 try

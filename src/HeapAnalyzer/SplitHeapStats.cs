@@ -194,6 +194,13 @@ namespace HeapAnalyzer
                 return currentStats;
             }
 
+            public void AddSplitHeapStatsEntry(uint totalSmall, uint maxSmall, uint freeSmall, uint totalBig, uint maxBig, uint freeBig, string timeStamp)
+            {
+                SplitHeapStatsEntry entry = new SplitHeapStatsEntry(totalSmall, maxSmall, freeSmall, totalBig, maxBig, freeBig, 0);
+                entry.SetTimeStamp(timeStamp);
+                this.heapStatCollection.Add(entry);
+            }
+
             /// <summary>
             /// Writes a header and then one CSV row per entry. nCAL_ID is not written, so a row
             /// carries seven fields: six counters and the time stamp. Errors are logged, not

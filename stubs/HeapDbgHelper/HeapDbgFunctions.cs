@@ -50,6 +50,31 @@ namespace HeapDbgHelper.interop
             return 0;
         }
 
+        public static int GetHeapStatistics(uint handle, ref uint total, ref uint maxFreeNode, ref uint free)
+        {
+            SimTarget target = SimTarget.Find(handle);
+            if (target == null) return NoSuchTarget;
+            uint[] figures = SimTarget.Figures(target.Rows);
+            total = figures[0]; maxFreeNode = figures[1]; free = figures[2];
+            return 0;
+        }
+
+        // With no buffer, reports the size of the text; else fills buf with it as ASCII:
+        // "class id,module,bytes" for each running module, separated by ';'.
+        public static int GetRunningModuleMemStats(uint handle, byte[] buf, ref int size)
+        {
+            SimTarget target = SimTarget.Find(handle);
+            if (target == null) return NoSuchTarget;
+            List<string> rows = new List<string>();
+            foreach (Tuple<string, string, uint> module in target.ModuleUsage())
+                rows.Add(module.Item1 + "," + module.Item2 + "," + module.Item3);
+            byte[] text = System.Text.Encoding.ASCII.GetBytes(string.Join(";", rows));
+            if (buf == null) { size = text.Length; return 0; }
+            size = Math.Min(text.Length, buf.Length);
+            Array.Copy(text, buf, size);
+            return 0;
+        }
+
         public static int GetPageHeapStatistics(uint handle, ref uint contFree, ref uint totalFree)
         {
             SimTarget target = SimTarget.Find(handle);

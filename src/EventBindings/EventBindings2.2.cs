@@ -104,6 +104,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal TotalBucketsPreviewInputClosure(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// Returning null is the Unit value F# expects from an event callback. The filter
@@ -189,6 +193,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal TotalClassIDsTextChangedClosure(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(TextChangedEventArgs _arg67)
             {
@@ -272,6 +280,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal TotalBucketsPreviewInputHandler2(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// This uses the same target as the other TotalBuckets preview closures. The duplicates
@@ -353,6 +365,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal TotalBucketsPreviewInputRelay2(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// This forwards to the same handler as TotalBucketsPreviewInputClosure. If both are
@@ -438,6 +454,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal MemoryFenceSizeTextChangedClosure(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// Only the event args reach the window method; the sender is dropped by the forwarder.
@@ -523,6 +543,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal MemoryFencePatternPreviewInputClosure(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// PreviewTextInput tunnels before the text box inserts the typed text. Setting
@@ -621,6 +645,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
+            internal DeviceLoggingTimeOutClosure(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// The argument is passed on unchanged. The sender the timer supplies is dropped before
@@ -643,6 +671,11 @@ namespace EventBindings
             /// </summary>
             public HeapAnalyzer.MainWindow @this;
             public uint progress;
+            internal DumpProgressUpdater(HeapAnalyzer.MainWindow @this, uint progress)
+            {
+                this.@this = @this;
+                this.progress = progress;
+            }
 
             /// <summary>
             /// This runs a property write on a WPF control, so it must run on the thread that owns

@@ -14,6 +14,10 @@ namespace EventBindings
         internal sealed class HeapDumpsSourceBinder
         {
             public MainWindow window;
+            internal HeapDumpsSourceBinder(MainWindow window)
+            {
+                this.window = window;
+            }
 
             internal void Invoke()
             {
@@ -26,6 +30,10 @@ namespace EventBindings
         internal sealed class ProgressReportHandler
         {
             public MainWindow window;
+            internal ProgressReportHandler(MainWindow window)
+            {
+                this.window = window;
+            }
 
             internal void Invoke(IntPtr pUser, uint nTargetID, uint nPercentDone)
             {
@@ -111,6 +119,11 @@ namespace EventBindings
         {
             public MainWindow window;
             public string selectedItem;
+            internal NewDumpWorkItem(MainWindow window, string selectedItem)
+            {
+                this.window = window;
+                this.selectedItem = selectedItem;
+            }
 
             public override Unit Invoke(DoWorkEventArgs args)
             {
@@ -183,6 +196,10 @@ namespace EventBindings
         internal sealed partial class DumpCompletedUpdater
         {
             public MainWindow window;
+            internal DumpCompletedUpdater(MainWindow window)
+            {
+                this.window = window;
+            }
 
             /// <summary>
             /// Restores the dump controls after a dump finishes. It touches WPF controls and so
@@ -213,6 +230,10 @@ namespace EventBindings
         internal class DumpCompletedDispatcher : FSharpFunc<RunWorkerCompletedEventArgs, Unit>
         {
             public MainWindow window;
+            internal DumpCompletedDispatcher(MainWindow window)
+            {
+                this.window = window;
+            }
 
             public override Unit Invoke(RunWorkerCompletedEventArgs args)
             {
@@ -386,6 +407,10 @@ namespace EventBindings
         internal class RefreshOnFileSystemEvent : FSharpFunc<FileSystemEventArgs, Unit>
         {
             public MainWindow window;
+            internal RefreshOnFileSystemEvent(MainWindow window)
+            {
+                this.window = window;
+            }
 
             public override Unit Invoke(FileSystemEventArgs args)
             {
@@ -399,6 +424,11 @@ namespace EventBindings
         {
             public MainWindow window;
             public double percent;
+            internal DumpProgressBarUpdater(MainWindow window, double percent)
+            {
+                this.window = window;
+                this.percent = percent;
+            }
 
             internal void Invoke()
             {
@@ -412,6 +442,11 @@ namespace EventBindings
         {
             public MainWindow window;
             public string line;
+            internal LogLineAppender(MainWindow window, string line)
+            {
+                this.window = window;
+                this.line = line;
+            }
 
             internal void Invoke()
             {
@@ -501,6 +536,11 @@ namespace EventBindings
         {
             public MainWindow window;
             public double progress;
+            internal ImportProgressBarUpdater(MainWindow window, double progress)
+            {
+                this.window = window;
+                this.progress = progress;
+            }
 
             internal void Invoke()
             {
@@ -585,6 +625,11 @@ namespace EventBindings
         {
             public MainWindow window;
             public string filename;
+            internal ImportCrashDumpWorkItem(MainWindow window, string filename)
+            {
+                this.window = window;
+                this.filename = filename;
+            }
 
             public override Unit Invoke(DoWorkEventArgs args)
             {

@@ -74,6 +74,10 @@ namespace EventBindings
         internal class ImportCompletionScheduler : FSharpFunc<RunWorkerCompletedEventArgs, Unit>
         {
             public MainWindow @this;
+            internal ImportCompletionScheduler(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             /// <summary>
             /// The worker's completion may arrive off the UI thread, so the UI work is queued on

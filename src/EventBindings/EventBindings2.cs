@@ -35,6 +35,9 @@ namespace EventBindings {
     [global::System.Runtime.CompilerServices.SpecialName()]
     internal sealed partial class BucketStatsRefresher {
       public global::HeapAnalyzer.BucketizerDialog @this;
+      internal BucketStatsRefresher(global::HeapAnalyzer.BucketizerDialog @this) {
+        this.@this = @this;
+      }
       /// <summary>
       /// Rebuilds the bucket grid from the current list and shows the newest entry. This must run
       /// on the grid's dispatcher thread, because it touches the grid's ItemsSource and scroll
@@ -263,6 +266,9 @@ namespace EventBindings {
     internal class LogLineHandler : global::Microsoft.FSharp.Core.FSharpFunc<string,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::HeapAnalyzer.MainWindow @this;
+      internal LogLineHandler(global::HeapAnalyzer.MainWindow @this) {
+        this.@this = @this;
+      }
       /// <summary>
       /// Passes one log line on to the main window's log handler, which decides how it is shown.
       /// </summary>
@@ -340,6 +346,9 @@ namespace EventBindings {
     internal class HeapDumpRoutedHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventArgs,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::HeapAnalyzer.MainWindow @this;
+      internal HeapDumpRoutedHandler(global::HeapAnalyzer.MainWindow @this) {
+        this.@this = @this;
+      }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs _arg35) {
         this.@this.heapDumpHandler<global::System.Windows.RoutedEventArgs>(_arg35);
         return null;
@@ -411,6 +420,9 @@ namespace EventBindings {
     internal class HeapDumpSelectionHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.Controls.SelectionChangedEventArgs,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::HeapAnalyzer.MainWindow @this;
+      internal HeapDumpSelectionHandler(global::HeapAnalyzer.MainWindow @this) {
+        this.@this = @this;
+      }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs _arg36) {
         this.@this.heapDumpSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(_arg36);
         return null;
@@ -483,6 +495,9 @@ namespace EventBindings {
     internal class TargetSelectionHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.Controls.SelectionChangedEventArgs,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::HeapAnalyzer.MainWindow @this;
+      internal TargetSelectionHandler(global::HeapAnalyzer.MainWindow @this) {
+        this.@this = @this;
+      }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs _arg33) {
         this.@this.targetSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(_arg33);
         return null;
@@ -555,6 +570,9 @@ namespace EventBindings {
     internal class ExploreDumpsRoutedHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventArgs,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::HeapAnalyzer.MainWindow @this;
+      internal ExploreDumpsRoutedHandler(global::HeapAnalyzer.MainWindow @this) {
+        this.@this = @this;
+      }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs _arg41) {
         this.@this.exploreDumpsHandler<global::System.Windows.RoutedEventArgs>(_arg41);
         return null;

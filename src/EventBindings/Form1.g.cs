@@ -12,7 +12,7 @@ using Microsoft.FSharp.Core;
 
 namespace EventBindings
 {
-  internal static partial class EventBindings
+  internal static partial class EventBindings2
   {
     [Serializable]
     internal class HeapDumpClickHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>>, RoutedEventHandler>
@@ -23,7 +23,7 @@ namespace EventBindings
 
       public override RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>> callback)
       {
-        return new RoutedEventHandler(new HeapDumpClickForwarder(callback).Invoke);
+        return new RoutedEventHandler(new HeapDumpRoutedForwarder(callback).Invoke);
       }
     }
 
@@ -352,6 +352,10 @@ namespace EventBindings
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public MainWindow @this;
+      internal SearchCall(MainWindow @this)
+      {
+        this.@this = @this;
+      }
 
       public override Unit Invoke(RoutedEventArgs e)
       {
@@ -432,6 +436,10 @@ namespace EventBindings
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public MainWindow @this;
+      internal CompareCall(MainWindow @this)
+      {
+        this.@this = @this;
+      }
 
       public override Unit Invoke(RoutedEventArgs e)
       {
@@ -512,6 +520,10 @@ namespace EventBindings
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public MainWindow @this;
+      internal ImportCall(MainWindow @this)
+      {
+        this.@this = @this;
+      }
 
       public override Unit Invoke(RoutedEventArgs e)
       {
@@ -592,6 +604,10 @@ namespace EventBindings
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public MainWindow @this;
+      internal RefreshTargetsCall(MainWindow @this)
+      {
+        this.@this = @this;
+      }
 
       public override Unit Invoke(EventArgs e)
       {

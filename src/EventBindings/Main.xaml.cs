@@ -102,6 +102,10 @@ namespace EventBindings
             /// Must be set before Invoke runs; Invoke dereferences it without a check.
             /// </summary>
             public HeapAnalyzer.MainWindow @this;
+            internal LogOnDeviceClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg54)
             {
                 this.@this.logOnDevice_ButtonClicked<System.Windows.RoutedEventArgs>(_arg54);
@@ -166,6 +170,10 @@ namespace EventBindings
         internal class ImportLogClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
+            internal ImportLogClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg55)
             {
                 this.@this.ImportLog_ButtonClicked<System.Windows.RoutedEventArgs>(_arg55);
@@ -230,6 +238,10 @@ namespace EventBindings
         internal class SetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
+            internal SetConfigClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg57)
             {
                 this.@this.SetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg57);
@@ -294,6 +306,10 @@ namespace EventBindings
         internal class GetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
+            internal GetConfigClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg56)
             {
                 // Args are passed through unchanged; the generic argument only fixes the
@@ -364,6 +380,10 @@ namespace EventBindings
         internal class DelayFreeCheckBoxClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
+            internal DelayFreeCheckBoxClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
             {
                 // Hooked to the Unchecked event through DelayFreeUncheckedAttacher. It shares its
@@ -433,6 +453,10 @@ namespace EventBindings
         internal class DelayFreeCheckBoxRepeatHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
+            internal DelayFreeCheckBoxRepeatHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
             {
                 // This routes to the same window method as the Unchecked handler, so checking and
@@ -507,6 +531,10 @@ namespace EventBindings
             /// Must be assigned before the first event; a null window reference throws on Invoke.
             /// </summary>
             public HeapAnalyzer.MainWindow @this;
+            internal DebugBreakCheckBoxClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
             public override Unit Invoke(System.Windows.RoutedEventArgs _arg59)
             {
                 this.@this.DebugBreakCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg59);

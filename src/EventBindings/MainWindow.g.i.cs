@@ -17,7 +17,7 @@ namespace EventBindings
     using System.Windows.Media.Media3D;
     using System.Windows.Media.TextFormatting;
 
-    internal static partial class EventBindings
+    internal static partial class EventBindings2
     {
         internal partial class TabSelectionAdder : FSharpFunc<SelectionChangedEventHandler, Unit>
         {
@@ -71,7 +71,7 @@ namespace EventBindings
 
             public override SelectionChangedEventHandler Invoke(FSharpFunc<object, FSharpFunc<SelectionChangedEventArgs, Unit>> callback)
             {
-                return new SelectionChangedEventHandler(new EventBindings.SelectionChangedClosure(callback).Invoke);
+                return new SelectionChangedEventHandler(new EventBindings2.SelectionChangedClosure(callback).Invoke);
             }
         }
 
@@ -80,6 +80,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal TabSelectionForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(SelectionChangedEventArgs _arg30)
             {
@@ -148,7 +152,7 @@ namespace EventBindings
 
             public override SelectionChangedEventHandler Invoke(FSharpFunc<object, FSharpFunc<SelectionChangedEventArgs, Unit>> callback)
             {
-                return new SelectionChangedEventHandler(new EventBindings.ComboSelectionClosure(callback).Invoke);
+                return new SelectionChangedEventHandler(new EventBindings2.ComboSelectionClosure(callback).Invoke);
             }
         }
 
@@ -157,6 +161,10 @@ namespace EventBindings
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal ComboSelectionForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(SelectionChangedEventArgs _arg29)
             {
@@ -221,7 +229,7 @@ namespace EventBindings
 
             public override EventHandler Invoke(FSharpFunc<object, FSharpFunc<EventArgs, Unit>> callback)
             {
-                return new EventHandler(new EventBindings.WindowClosedClosure(callback).Invoke);
+                return new EventHandler(new EventBindings2.WindowClosedClosure(callback).Invoke);
             }
         }
 
@@ -230,6 +238,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal WindowCloseForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(EventArgs _arg45)
             {
@@ -294,7 +306,7 @@ namespace EventBindings
 
             public override RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>> callback)
             {
-                return new RoutedEventHandler(new EventBindings.NegDiffClickClosure(callback).Invoke);
+                return new RoutedEventHandler(new EventBindings2.NegDiffClickClosure(callback).Invoke);
             }
         }
 
@@ -303,6 +315,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal NegDiffForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(RoutedEventArgs _arg34)
             {
@@ -367,7 +383,7 @@ namespace EventBindings
 
             public override RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>> callback)
             {
-                return new RoutedEventHandler(new EventBindings.PosDiffClickClosure(callback).Invoke);
+                return new RoutedEventHandler(new EventBindings2.PosDiffClickClosure(callback).Invoke);
             }
         }
 
@@ -376,6 +392,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal PosDiffForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(RoutedEventArgs _arg33)
             {
@@ -440,7 +460,7 @@ namespace EventBindings
 
             public override RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>> callback)
             {
-                return new RoutedEventHandler(new EventBindings.ZeroDiffClickClosure(callback).Invoke);
+                return new RoutedEventHandler(new EventBindings2.ZeroDiffClickClosure(callback).Invoke);
             }
         }
 
@@ -449,6 +469,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal ZeroDiffForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(RoutedEventArgs _arg35)
             {
@@ -513,7 +537,7 @@ namespace EventBindings
 
             public override RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<RoutedEventArgs, Unit>> callback)
             {
-                return new RoutedEventHandler(new EventBindings.ResetDiffClickClosure(callback).Invoke);
+                return new RoutedEventHandler(new EventBindings2.ResetDiffClickClosure(callback).Invoke);
             }
         }
 
@@ -522,6 +546,10 @@ namespace EventBindings
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public MainWindow @this;
+            internal ResetDiffForwarder(MainWindow @this)
+            {
+                this.@this = @this;
+            }
 
             public override Unit Invoke(RoutedEventArgs _arg36)
             {

@@ -11,6 +11,7 @@ namespace HeapAnalyzer
   [Serializable]
   public class BucketizerDialog : UiObject<Window>
   {
+    internal Microsoft.FSharp.Core.FSharpRef<BucketizerDialog> @this;
     internal int defaultFrequency;
     internal int maxFrequency;
     internal BucketsInfo.BucketsInfoStore bucketsInfoObj;
@@ -46,6 +47,7 @@ namespace HeapAnalyzer
     
     public BucketizerDialog() : base("BucketizerDialog.xaml")
     {
+      this.@this = new Microsoft.FSharp.Core.FSharpRef<BucketizerDialog>(this);
       this.defaultFrequency = 10;
       this.maxFrequency = 100000;
       this.bucketsInfoObj = BucketsInfo._instance;

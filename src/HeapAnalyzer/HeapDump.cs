@@ -634,6 +634,22 @@ public abstract class UiObject<T> where T : System.Windows.FrameworkElement {
   internal int initState;
 
   /// <summary>
+  /// Loads the view compiled from the named .xaml file and fills every [UiElement] field with the
+  /// element of that name in it (the attribute's Name, else the field's name).
+  /// </summary>
+  protected UiObject(string viewName) {
+    uiObj = (T)System.Windows.Application.LoadComponent(new Uri("/HeapAnalyzer;component/" + viewName, UriKind.Relative));
+    initState = 1;
+    foreach (Tuple<System.Reflection.FieldInfo, string> field in Microsoft.FSharp.Collections.SeqModule.Choose(
+               new EventBindings.UiElementHelpers.FieldNameSelector(), GetType().GetFields())) {
+      object element = uiObj.FindName(field.Item2);
+      if (element == null)
+        new EventBindings.UiElementHelpers.ExceptionThrower().Invoke("Element " + field.Item2 + " is missing from " + viewName);
+      field.Item1.SetValue(this, element);
+    }
+  }
+
+  /// <summary>
   /// Throws until initState reaches 1, so reading Element before initialisation fails.
   /// </summary>
   public T Element {

@@ -494,7 +494,7 @@ namespace HeapAnalyzer
                     // This handler is subscribed after the type-specific completion handler.
                     // RunWorkerCompleted calls its handlers in subscription order, so it runs
                     // after the grid has been updated.
-                    EventBindings.EventBindings2.RequerySuggestedHandler requery = new EventBindings.EventBindings2.RequerySuggestedHandler();
+                    EventBindings.EventBindings2.RequerySuggestedInvoker requery = new EventBindings.EventBindings2.RequerySuggestedInvoker();
 
                     worker.RunWorkerCompleted += (sender, args) => requery.Invoke(args);
 
@@ -981,7 +981,7 @@ namespace HeapAnalyzer
             {
                 Log.Debug.Invoke(ex.Message + " while in updateHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk2(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
             }
         }
 
@@ -1034,14 +1034,14 @@ namespace HeapAnalyzer
                 {
                     Log.Debug.Invoke("Info:updateSplitHeapStats: SplitHeapStats returned null");
 
-                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk3(this).Invoke), new object[0]);
+                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
                 }
             }
             catch (global::System.Exception ex)
             {
                 Log.Debug.Invoke(ex.Message + " while in updateSplitHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk4(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
             }
         }
 
@@ -1080,14 +1080,14 @@ namespace HeapAnalyzer
                 {
                     Log.Debug.Invoke("Info:updatePageHeapStats: pageHeapStats returned null");
 
-                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk5(this).Invoke), new object[0]);
+                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
                 }
             }
             catch (global::System.Exception ex)
             {
                 Log.Debug.Invoke(ex.Message + " while in updatePageHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk6(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
             }
         }
 
@@ -1103,7 +1103,7 @@ namespace HeapAnalyzer
             {
                 Log.Debug.Invoke(ex.Message + " while in updateHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk7(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
             }
         }
     }

@@ -132,12 +132,12 @@ namespace HeapAnalyzer {
         /// This is the latest name reported by the import worker. An empty value means the last
         /// import produced no file.
         /// </summary>
-        string importDumpFileName = "";
+        internal string importDumpFileName = "";
 
         /// <summary>
         /// Cleared when a heap walk fails.
         /// </summary>
-        string newDumpFileName = "";
+        internal string newDumpFileName = "";
         [UiElement]
         [DefaultValue]
         public System.Windows.Controls.ComboBox cboProperty;
@@ -298,7 +298,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickSubscriber2(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickUnsubscriber2(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedEventAdapterFactory()),
+                            new EventBindings2.RoutedEventAdapterFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapDumpRoutedHandler(this));
             ListView listView = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList;
             CommonExtensions
@@ -306,7 +306,7 @@ namespace HeapAnalyzer {
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ListViewSelectionSubscriber(listView),
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ListViewSelectionUnsubscriber(listView),
-                        (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.SelectionChangedAdapterFactory()),
+                        new EventBindings2.SelectionChangedAdapterFactory()),
                     (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.HeapDumpSelectionHandler(this));
             ComboBox comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets;
             CommonExtensions
@@ -314,7 +314,7 @@ namespace HeapAnalyzer {
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboBoxSelectionSubscriber(comboBox),
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboBoxSelectionUnsubscriber(comboBox),
-                        (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.SelectionChangedForwarderFactory()),
+                        new EventBindings2.SelectionChangedForwarderFactory()),
                     (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.TargetSelectionHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).exploreButton;
             CommonExtensions
@@ -323,7 +323,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.RoutedButtonSubscriber(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.RoutedButtonUnsubscriber(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedEventForwarderFactory()),
+                            new EventBindings2.RoutedEventForwarderFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ExploreDumpsRoutedHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchButton;
             CommonExtensions
@@ -332,42 +332,42 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAdder(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickRemover(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedButtonRelayFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SearchClickForwarder(this));
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SearchCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).compareDumpsButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher2(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher2(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedButtonRelayFactoryB()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CompareClickForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CompareCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickBinder(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickUnbinder(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedButtonRelayFactoryC()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportClickForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportCall(this));
             comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets;
             CommonExtensions
                 .AddToObservable<EventArgs>(
                     RuntimeHelpers
                         .CreateEvent<EventHandler, EventArgs>(
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DropDownOpenedAdder(comboBox),
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DropDownOpenedRemover(comboBox),
-                            (FSharpFunc<EventArgs, Unit>) new EventBindings2.EventRelayFactory()),
-                    (FSharpFunc<EventArgs, Unit>) new EventBindings2.RefreshTargetsForwarder(this));
+                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.ComboBoxDropDownOpenedAttacher(comboBox),
+                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.ComboBoxDropDownOpenedDetacher(comboBox),
+                            new EventBindings2.EventArgsForwarderFactory()),
+                    (FSharpFunc<EventArgs, Unit>) new EventBindings2.RefreshTargetsCall(this));
             TabControl tabControl = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainTabs;
             CommonExtensions
                 .AddToObservable<SelectionChangedEventArgs>(
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.TabSelectionAdder(tabControl),
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.TabSelectionRemover(tabControl),
-                        (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.SelectionRelayFactory()),
+                        new EventBindings2.SelectionChangedForwarderFactory()),
                     (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.TabSelectionForwarder(this));
             comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).cboProperty;
             CommonExtensions
@@ -375,7 +375,7 @@ namespace HeapAnalyzer {
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboSelectionAdder(comboBox),
                         (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboSelectionRemover(comboBox),
-                        (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.SelectionRelayFactoryB()),
+                        new EventBindings2.SelectionChangedForwarderFactory()),
                     (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.ComboSelectionForwarder(this));
             Window window = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainWindow;
             CommonExtensions
@@ -384,7 +384,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<EventHandler, EventArgs>(
                             (FSharpFunc<EventHandler, Unit>) new EventBindings2.WindowClosedAdder(window),
                             (FSharpFunc<EventHandler, Unit>) new EventBindings2.WindowClosedRemover(window),
-                            (FSharpFunc<EventArgs, Unit>) new EventBindings2.EventRelayFactoryB()),
+                            new EventBindings2.EventArgsForwarderFactory()),
                     (FSharpFunc<EventArgs, Unit>) new EventBindings2.WindowCloseForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnNegDiff;
@@ -392,46 +392,46 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickWirer(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickUnwirer(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.NegDiffHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.NegDiffEventForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.NegDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnPosDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.NegDiffClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.NegDiffClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.PosDiffHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.PosDiffEventForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.PosDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnZeroDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.PosDiffClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.PosDiffClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ZeroDiffHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ZeroDiffEventForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ZeroDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ZeroDiffClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ZeroDiffClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ResetDiffHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ResetDiffEventForwarder(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ResetDiffForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapStatButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ResetDiffClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ResetDiffClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapStatHandlerFactory()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).pageHeapStatButton;
@@ -439,9 +439,9 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapStatClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapStatClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapPageStatHandlerFactory()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapPageStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).moduleHeapStatButton;
@@ -449,17 +449,17 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapPageStatClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapPageStatClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapModuleStatHandlerFactory()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapModuleStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketizerButton;
             CommonExtensions.AddToObservable<RoutedEventArgs>(
                 RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapModuleStatClickAttacher(button),
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapModuleStatClickDetacher(button),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ButtonHandlerFactory()),
+                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
+                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
+                    new EventBindings2.RoutedEventHandlerFactory2()),
                 (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.BucketizerClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton;
             CommonExtensions
@@ -468,7 +468,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.LogOnDeviceClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importLogButton;
             CommonExtensions
@@ -477,7 +477,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.LogOnDeviceClickAttacher(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.LogOnDeviceClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.LogOnDeviceHandlerFactory()),
+                            new EventBindings2.LogOnDeviceHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportLogClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).SetConfigButton;
             CommonExtensions
@@ -486,7 +486,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickAttacher(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportLogHandlerFactory()),
+                            new EventBindings2.ImportLogHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SetConfigClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).GetConfigButton;
             CommonExtensions
@@ -495,7 +495,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickAttacher(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickDetacher(button),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SetConfigHandlerFactory()),
+                            new EventBindings2.SetConfigHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.GetConfigClickHandler(this));
 
             // This checkbox is bound twice, once in each of the two blocks. The _Clicked handlers
@@ -508,7 +508,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigCheckedDetacher(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.GetConfigHandlerFactory()),
+                            new EventBindings2.GetConfigHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DelayedFreeCheckBox;
             CommonExtensions
@@ -517,7 +517,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeHandlerFactory()),
+                            new EventBindings2.DelayFreeHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxRepeatHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
@@ -527,7 +527,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakHandlerFactory()),
+                            new EventBindings2.DebugBreakHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
             CommonExtensions
@@ -536,103 +536,103 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedDetacher(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory1()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakForwarder(this));
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedSubscriber1(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedUnsubscriber1(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder1(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedSubscriber1(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedUnsubscriber1(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory3()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder2(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder1(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedSubscriber2(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedUnsubscriber2(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory4()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder1(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedSubscriber2(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedUnsubscriber2(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory5()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder2(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder1(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedSubscriber3(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedUnsubscriber3(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory6()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder1(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedSubscriber3(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.UncheckedUnsubscriber3(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory7()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder2(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder1(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedSubscriber4(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckedUnsubscriber4(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CallbackFactory8()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedSubscriber(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedUnsubscriber(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedEventForwarderFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickRelay(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedSubscriber(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedUnsubscriber(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedArgsForwarderFactory()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.KeepDefaultBucketSizeUncheckedSubscriber(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.KeepDefaultBucketSizeUncheckedUnsubscriber(checkBox),
-                            (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.RoutedEventRelayFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickRelay(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
 
 
             System.Windows.Controls.TextBox textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox;
@@ -640,19 +640,19 @@ namespace HeapAnalyzer {
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.TotalBucketsPreviewInputSubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.TotalBucketsPreviewInputUnsubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionForwarderFactory()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputHandler(this));
+                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
+                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
+                            new EventBindings2.TextCompositionHandlerBuilder()),
+                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TotalBucketsTextChangedSubscriber(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TotalBucketsTextChangedUnsubscriber(textBox),
-                            (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TextChangedForwarderFactory()),
+                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
+                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
+                            new EventBindings2.TextChangedHandlerBuilder()),
                     (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalBucketsTextChangedHandler(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox;
@@ -660,19 +660,19 @@ namespace HeapAnalyzer {
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.TotalBucketsPreviewInputAttacher(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.TotalBucketsPreviewInputDetacher(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionRelayFactory()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputRelay(this));
+                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
+                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
+                            new EventBindings2.TextCompositionHandlerBuilder()),
+                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TotalBucketsTextChangedAttacher(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TotalBucketsTextChangedDetacher(textBox),
-                            (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TextChangedRelayFactory()),
+                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
+                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
+                            new EventBindings2.TextChangedHandlerBuilder()),
                     (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalBucketsTextChangedHolder(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox;
@@ -682,7 +682,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputAttacher(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputDetacher(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionHandlerFactory()),
+                            new EventBindings2.TextCompositionHandlerFactory()),
                     (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox;
@@ -692,7 +692,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedAttacher(textBox),
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedDetacher(textBox),
-                            (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TextChangedHandlerFactory()),
+                            new EventBindings2.TextChangedHandlerFactory()),
                     (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalClassIDsTextChangedClosure(this));
 
 
@@ -703,7 +703,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionHandlerBuilder()),
+                            new EventBindings2.TextCompositionHandlerBuilder()),
                     (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputHandler2(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
@@ -713,7 +713,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputBinder(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnbinder(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionHandlerMaker()),
+                            new EventBindings2.TextCompositionHandlerMaker()),
                     (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputRelay2(this));
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
             CommonExtensions
@@ -722,7 +722,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
-                            (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TextChangedHandlerBuilder()),
+                            new EventBindings2.TextChangedHandlerBuilder()),
                     (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.MemoryFenceSizeTextChangedClosure(this));
             
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFencePatternTextBox;
@@ -732,7 +732,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputRegistrar(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputDeregistrar(textBox),
-                            (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TextCompositionHandlerProvider()),
+                            new EventBindings2.TextCompositionHandlerProvider()),
                     (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.MemoryFencePatternPreviewInputClosure(this));
             
 
@@ -743,7 +743,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<EventHandler, EventArgs>(
                             (FSharpFunc<EventHandler, Unit>) new EventBindings2.TimerTickSubscriber3(timer),
                             (FSharpFunc<EventHandler, Unit>) new EventBindings2.TimerTickUnsubscriber3(timer),
-                            (FSharpFunc<EventArgs, Unit>) new EventBindings2.EventArgsHandlerFactory()),
+                            new EventBindings2.EventArgsHandlerFactory()),
                     (FSharpFunc<EventArgs, Unit>) new EventBindings2.DeviceLoggingTimeOutClosure(this));
 
             // This is the 6-second wait before the on-device logging button becomes usable again.
@@ -1158,14 +1158,14 @@ namespace HeapAnalyzer {
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkSubscriber(backgroundWorker),
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkUnsubscriber(backgroundWorker),
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.DoWorkHandlerFactory2()),
+                                    new EventBindings2.DoWorkHandlerFactory2()),
                             (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.NewDumpWorkItem(this, target));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
                             RuntimeHelpers.CreateEvent<System.ComponentModel.RunWorkerCompletedEventHandler, System.ComponentModel.RunWorkerCompletedEventArgs>(
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedSubscriber(backgroundWorker),
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedUnsubscriber(backgroundWorker),
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.RunWorkerCompletedHandlerFactory2()),
+                                new EventBindings2.RunWorkerCompletedHandlerFactory2()),
                             (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.DumpCompletedDispatcher(this));
                     // The target name travels as the worker argument, and NewDumpWorkItem also
                     // holds it.
@@ -1623,6 +1623,49 @@ namespace HeapAnalyzer {
             }
         }
 
+        /// <summary>
+        /// Shows the summary of an All Nodes search (the pattern, the nodes found, their bytes and
+        /// context ids) and keeps it for the tab.
+        /// </summary>
+        internal void allNodesGridFilterSummary(string pattern)
+        {
+            HeapNode[] nodes = SeqModule.ToArray<HeapNode>(SeqModule.Cast<HeapNode>(
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridAllNodes.ItemsSource));
+            this.allNodesGridFilterStats = new GeneralStatsNode[] {
+                new EventBindings2.StringPairStatsMapper().Invoke(new Tuple<string, string>("Filter String", pattern)),
+                new EventBindings2.StringIntStatsMapper().Invoke(new Tuple<string, int>("Nodes Found", nodes.Length)),
+                new EventBindings2.StringIntStatsMapper().Invoke(new Tuple<string, int>("Size (bytes)", this.heapDumpInstance.Value.findSizeToPropTable(nodes))),
+                new EventBindings2.StringIntStatsMapper().Invoke(new Tuple<string, int>("Context Ids",
+                    SeqModule.Length<string>(SeqModule.Distinct<string>(SeqModule.Map<HeapNode, string>(new EventBindings2.ContextIdSelector(), nodes)))))
+            };
+            this.allNodesGridFilterFlag = true;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = (System.Collections.IEnumerable)this.allNodesGridFilterStats;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Shows the summary of a Context-Id Usage search (the pattern, the context ids found, their
+        /// bytes and modules) and keeps it for the tab.
+        /// </summary>
+        internal void contextidGridFilterSummary(string pattern)
+        {
+            PropertyBySize[] rows = SeqModule.ToArray<PropertyBySize>(SeqModule.Cast<PropertyBySize>(
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridUsageByProperty.ItemsSource));
+            int size = 0;
+            foreach (PropertyBySize row in rows)
+                size += row.totalSize;
+            this.contextidGridFilterStats = new GeneralStatsNode[] {
+                new EventBindings2.StringPairStatsNodeMapper().Invoke(new Tuple<string, string>("Filter String", pattern)),
+                new EventBindings2.StringIntStatsMapper().Invoke(new Tuple<string, int>("Context Ids Found", rows.Length)),
+                new EventBindings2.StringIntStatsMapper().Invoke(new Tuple<string, int>("Size (bytes)", size)),
+                new EventBindings2.StringPairStatsNodeMapper().Invoke(new Tuple<string, string>("Modules",
+                    string.Join(" ", SeqModule.Distinct<string>(SeqModule.Map<PropertyBySize, string>(FSharpFunc<PropertyBySize, string>.FromConverter(row => row.modname), rows)))))
+            };
+            this.contextidGridFilterFlag = true;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = (System.Collections.IEnumerable)this.contextidGridFilterStats;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Visible;
+        }
+
         internal void exploreDumpsHandler<T>(T unit)
         {
             bool explored = this.heapDumpManager.ExploreDumps(this.GetSelectedItem<object>(
@@ -1642,7 +1685,7 @@ namespace HeapAnalyzer {
                     RuntimeHelpers.CreateEvent<System.IO.FileSystemEventHandler, System.IO.FileSystemEventArgs>(
                         (FSharpFunc<FileSystemEventHandler, Unit>) new EventBindings2.FileDeletedSubscriber(watcher),
                         (FSharpFunc<FileSystemEventHandler, Unit>) new EventBindings2.FileDeletedUnsubscriber(watcher),
-                        (FSharpFunc<System.IO.FileSystemEventArgs, Unit>) new EventBindings2.FileSystemEventHandlerFactory()),
+                        new EventBindings2.FileSystemEventHandlerFactory()),
                     (FSharpFunc<System.IO.FileSystemEventArgs, Unit>) new EventBindings2.RefreshOnFileSystemEvent(this));
             this.heapDumpDirWatcher.EnableRaisingEvents = true;
         }
@@ -1941,7 +1984,7 @@ namespace HeapAnalyzer {
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkSubscriberAlt(backgroundWorker),
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkUnsubscriberAlt(backgroundWorker),
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.DoWorkHandlerFactoryAlt()),
+                                    new EventBindings2.DoWorkHandlerFactoryAlt()),
                             (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.ImportCrashDumpWorkItem(this, filename));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
@@ -1949,7 +1992,7 @@ namespace HeapAnalyzer {
                             >(
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedSubscriberAlt(backgroundWorker),
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedUnsubscriberAlt(backgroundWorker),
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.CompletedHandlerFactory()),
+                                new EventBindings2.CompletedHandlerFactory()),
                             (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.ImportCompletionScheduler(this));
                     // The file name is the worker argument, and the import runs off the UI thread.
                     // Progress and messages come back through the dispatcher-queued handlers.

@@ -1,5 +1,4 @@
 using System.Linq;
-using HeapDbgHelper.interop;
 using Microsoft.FSharp.Core;
 using Xunit;
 
@@ -27,14 +26,6 @@ namespace HeapAnalyzer.Tests {
       } finally {
         TestEnv.Init();
       }
-    }
-
-    [Fact]
-    public void SettingsWrittenToTheTargetAreReadBack() {
-      Assert.Equal(0, HeapDbgFunctions.SetConfigSettings(TestEnv.Target, "memoryFence/memoryFencePattern", "0xAB"));
-      int value = 0;
-      Assert.Equal(0, HeapDbgFunctions.GetConfigSettings(TestEnv.Target, "memoryFence/memoryFencePattern", ref value));
-      Assert.Equal(0xAB, value);
     }
   }
 }

@@ -144,6 +144,26 @@ namespace HeapAnalyzer
                 return this.bucketsCollection;
             }
 
+            /// <summary>
+            /// The grid's five bucket columns; a bucket this sample lacks shows "".
+            /// </summary>
+            public String Bucket1 { get { return Bucket(0); } }
+
+            public String Bucket2 { get { return Bucket(1); } }
+
+            public String Bucket3 { get { return Bucket(2); } }
+
+            public String Bucket4 { get { return Bucket(3); } }
+
+            public String Bucket5 { get { return Bucket(4); } }
+
+            public DateTime TimeStamp { get { return currentTime; } }
+
+            String Bucket(int n)
+            {
+                return n < bucketsCollection.Count ? bucketsCollection[n].ToString() : "";
+            }
+
             public void SetTimeStamp(String timeStamp)
             {
                 try

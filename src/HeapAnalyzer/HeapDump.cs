@@ -638,7 +638,7 @@ public abstract class UiObject<T> where T : System.Windows.FrameworkElement {
   /// element of that name in it (the attribute's Name, else the field's name).
   /// </summary>
   protected UiObject(string viewName) {
-    uiObj = (T)System.Windows.Application.LoadComponent(new Uri("/HeapAnalyzer;component/" + viewName, UriKind.Relative));
+    uiObj = (T)System.Windows.Application.LoadComponent(new Uri("/HeapAnalyzer;component/HeapAnalyzer/" + viewName, UriKind.Relative));
     initState = 1;
     foreach (Tuple<System.Reflection.FieldInfo, string> field in Microsoft.FSharp.Collections.SeqModule.Choose(
                new EventBindings.UiElementHelpers.FieldNameSelector(), GetType().GetFields())) {
@@ -735,6 +735,16 @@ public class ComparedAggTableEntry {
     this.aNumOfNodes = aNumOfNodes;
     this.aTotalSize = aTotalSize;
   }
+
+  public string Property { get { return property; } }
+
+  public double BNumOfNodes { get { return bNumOfNodes; } }
+
+  public double BTotalSize { get { return bTotalSize; } }
+
+  public double ANumOfNodes { get { return aNumOfNodes; } }
+
+  public double ATotalSize { get { return aTotalSize; } }
 
 }
 

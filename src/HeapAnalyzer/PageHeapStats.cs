@@ -33,6 +33,12 @@ namespace HeapAnalyzer
                 currentTime = DateTime.Now; 
             }
 
+            public uint ContFree { get { return nContFree; } }
+
+            public uint TotalFree { get { return nTotalFree; } }
+
+            public DateTime TimeStamp { get { return currentTime; } }
+
             public int PageHeapFragIndexInPercent
             {
                 get

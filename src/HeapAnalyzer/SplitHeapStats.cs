@@ -37,6 +37,20 @@ namespace HeapAnalyzer
 
  
 
+            public uint TotalSmallHeap { get { return nTotalSmallHeap; } }
+
+            public uint MaxFreeSmallNode { get { return nMaxFreeSmallNode; } }
+
+            public uint FreeSmallHeap { get { return nFreeSmallHeap; } }
+
+            public uint TotalBigHeap { get { return nTotalBigHeap; } }
+
+            public uint MaxFreeBigNode { get { return nMaxFreeBigNode; } }
+
+            public uint FreeBigHeap { get { return nFreeBigHeap; } }
+
+            public DateTime TimeStamp { get { return currentTime; } }
+
             /// <summary>
             /// Fragmentation is 100 minus the largest free node as a share of all free small heap.
             /// With max free node 300 and free heap 1000, 300/1000*100 = 30, so this gives 70. When

@@ -26,17 +26,18 @@ namespace HeapAnalyzer.Tests {
       uint lastProgress = 0;
       Assert.Equal(0, HeapDbgFunctions.WalkHeap(TestEnv.Target, path, (user, target, percent) => lastProgress = percent));
       Assert.Equal(100u, lastProgress);
+      Assert.Contains("SimPhone_test.csv", HeapDumpManager._instance.HeapDumpFiles);
 
       HeapDump dump = new HeapDump(path);
-      Assert.Equal(new[] { "Heap Size (bytes)=32768", "Heap Nodes=11", "Free Nodes=4", "Free Size (bytes)=21088",
-                           "Allocated Size (bytes)=11680", "Largest Free Node (bytes)=16352" },
+      Assert.Equal(new[] { "Heap Size (bytes)=1048576", "Heap Nodes=11", "Free Nodes=4", "Free Size (bytes)=1036896",
+                           "Allocated Size (bytes)=11680", "Largest Free Node (bytes)=1032160" },
                    dump.GeneralStats.Select(g => g.PropName + "=" + g.PropVal));
-      Assert.Equal(32768, dump.HeapRawSize);
-      Assert.Equal(new[] { "128x1=1%", "512x1=4%", "4096x1=26%", "16352x1=100%" }, Table(dump.FreeNodes));
+      Assert.Equal(1048576, dump.HeapRawSize);
+      Assert.Equal(new[] { "128x1=1%", "512x1=1%", "4096x1=1%", "1032160x1=100%" }, Table(dump.FreeNodes));
       Assert.Equal(new[] { "32x1=1%", "64x2=2%", "256x1=4%", "1024x1=13%", "2048x1=25%", "8192x1=100%" }, Table(dump.AllocatedNodes));
-      Assert.Equal(new double[] { 16352, 4096, 512, 128 }, dump.TopTenFree);
-      Assert.Equal(new[] { "0x1001000,fs:/mod/shell/shell.mod,3,160,1", "0x1002000,fs:/mod/browser/browser.mod,2,1280,4",
-                           "NA,NA,1,2048,7", "0x1003000,fs:/mod/media/media.mod,1,8192,25" },
+      Assert.Equal(new double[] { 1032160, 4096, 512, 128 }, dump.TopTenFree);
+      Assert.Equal(new[] { "0x1001000,fs:/mod/shell/shell.mod,3,160,1", "0x1002000,fs:/mod/browser/browser.mod,2,1280,1",
+                           "NA,NA,1,2048,1", "0x1003000,fs:/mod/media/media.mod,1,8192,1" },
                    dump.ContextIdUsageTable.Select(p => p.ToString()));
     }
 

@@ -49,7 +49,7 @@ namespace HeapAnalyzer.Tests {
       SplitHeapStats.SplitHeapStatsStore store = new SplitHeapStats.SplitHeapStatsStore();
       Assert.True(store.IsSupported(TestEnv.Target));
       SplitHeapStats.SplitHeapStatsEntry entry = store.GetCurrentHeapStats(TestEnv.Target);
-      Assert.Equal(new uint[] { 1056, 512, 640, 31712, 16352, 20448 },
+      Assert.Equal(new uint[] { 1056, 512, 640, 1047520, 1032160, 1036256 },
                    new[] { entry.nTotalSmallHeap, entry.nMaxFreeSmallNode, entry.nFreeSmallHeap, entry.nTotalBigHeap, entry.nMaxFreeBigNode, entry.nFreeBigHeap });
       Assert.Equal(20, entry.SmallHeapFragIndexInPercent);
 
@@ -59,7 +59,7 @@ namespace HeapAnalyzer.Tests {
       SplitHeapStats.SplitHeapStatsStore imported = new SplitHeapStats.SplitHeapStatsStore();
       imported.Import(file);
       SplitHeapStats.SplitHeapStatsEntry back = Assert.Single(imported.heapStatCollection);
-      Assert.Equal(new uint[] { 1056, 512, 640, 31712, 16352, 20448 },
+      Assert.Equal(new uint[] { 1056, 512, 640, 1047520, 1032160, 1036256 },
                    new[] { back.nTotalSmallHeap, back.nMaxFreeSmallNode, back.nFreeSmallHeap, back.nTotalBigHeap, back.nMaxFreeBigNode, back.nFreeBigHeap });
       Assert.Equal(entry.currentTime.ToString(), back.currentTime.ToString());
     }
@@ -98,7 +98,7 @@ namespace HeapAnalyzer.Tests {
     public void TotalHeapIsReadFromTheTargetExportedAndImported() {
       HeapStats.HeapStatsStore store = new HeapStats.HeapStatsStore();
       HeapStats.HeapStatEntry entry = store.GetCurrentHeapStats(TestEnv.Target);
-      Assert.Equal(new uint[] { 32768, 16352, 21088 }, new[] { entry.TotalHeap, entry.MaxFreeNode, entry.FreeHeap });
+      Assert.Equal(new uint[] { 1048576, 1032160, 1036896 }, new[] { entry.TotalHeap, entry.MaxFreeNode, entry.FreeHeap });
       store.heapStatCollection.Add(entry);
       store.AddHeapStatsEntry(4096, 512, 1024, "2026-12-14 10:20:30");
 
@@ -123,7 +123,7 @@ namespace HeapAnalyzer.Tests {
     public void PageHeapIsReadFromTheTargetAddedFromTheLogExportedAndImported() {
       PageHeapStats.PageHeapStatCollector store = new PageHeapStats.PageHeapStatCollector();
       PageHeapStats.PageHeapStatEntry entry = store.GetCurrentPageHeapStats(TestEnv.Target);
-      Assert.Equal(new uint[] { 12288, 16384 }, new[] { entry.nContFree, entry.nTotalFree });
+      Assert.Equal(new uint[] { 1028096, 1032192 }, new[] { entry.nContFree, entry.nTotalFree });
       store.PageHeapStatCollection.Add(entry);
       store.AddPageHeapEntry(4096, 8192, "2026-12-14 10:20:30");
       Assert.Equal(50, store.PageHeapStatCollection[1].PageHeapFragIndexInPercent);

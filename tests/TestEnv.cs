@@ -20,7 +20,7 @@ namespace HeapAnalyzer.Tests {
       Environment.SetEnvironmentVariable("APPDATA", Root);
       Environment.SetEnvironmentVariable("TEMP", Root);
       Directory.CreateDirectory(HeapAnalyzerPaths.DumpDirectory);
-      Log.Register.Invoke(FSharpFunc<string, Unit>.FromConverter(line => { lock (Logged) Logged.Add(line); return null; }));
+      Log.Register.Invoke(FSharpFunc<string, Unit>.FromConverter(line => { lock (Logged) Logged.Add(line.TrimEnd()); return null; }));
     }
 
     internal static string File(string name, params string[] lines) {

@@ -3,7 +3,8 @@ using Microsoft.FSharp.Core;
 
 namespace HeapAnalyzer {
   /// <summary>
-  /// Appends every line to the log file; once Begin has run, also hands it to callBack.
+  /// Appends every line to the log file; once Begin has run, also hands it to callBack, with its
+  /// line break, since the log window appends the text as given.
   /// </summary>
   public class Logger {
     internal readonly string path;
@@ -23,7 +24,7 @@ namespace HeapAnalyzer {
         System.IO.File.AppendAllText(path, line + Environment.NewLine);
       }
       if (begun && callBack != null)
-        callBack.Invoke(line);
+        callBack.Invoke(line + Environment.NewLine);
     }
   }
 }

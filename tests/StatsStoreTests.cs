@@ -18,10 +18,8 @@ namespace HeapAnalyzer.Tests {
       Assert.Equal(new[] { "64,3,3,160,160", "1024,2,2,1280,1280" }, Rows(entry));
 
       store.bucketsInfoCollection.Add(entry);
-      string file = System.IO.Path.Combine(TestEnv.Root, "buckets.csv");
-      store.Export(file);
       BucketsInfo.BucketsInfoStore imported = new BucketsInfo.BucketsInfoStore();
-      imported.Import(file);
+      imported.Import(Export(store.Export, "buckets.csv"));
       BucketsInfo.BucketsInfoEntry back = Assert.Single(imported.bucketsInfoCollection);
       Assert.Equal(Rows(entry), Rows(back));
       Assert.Equal(entry.currentTime.ToString(), back.currentTime.ToString());
@@ -54,10 +52,8 @@ namespace HeapAnalyzer.Tests {
       Assert.Equal(20, entry.SmallHeapFragIndexInPercent);
 
       store.heapStatCollection.Add(entry);
-      string file = System.IO.Path.Combine(TestEnv.Root, "split.csv");
-      store.Export(file);
       SplitHeapStats.SplitHeapStatsStore imported = new SplitHeapStats.SplitHeapStatsStore();
-      imported.Import(file);
+      imported.Import(Export(store.Export, "split.csv"));
       SplitHeapStats.SplitHeapStatsEntry back = Assert.Single(imported.heapStatCollection);
       Assert.Equal(new uint[] { 1056, 512, 640, 1047520, 1032160, 1036256 },
                    new[] { back.nTotalSmallHeap, back.nMaxFreeSmallNode, back.nFreeSmallHeap, back.nTotalBigHeap, back.nMaxFreeBigNode, back.nFreeBigHeap });
@@ -102,9 +98,8 @@ namespace HeapAnalyzer.Tests {
       store.heapStatCollection.Add(entry);
       store.AddHeapStatsEntry(4096, 512, 1024, "2026-12-14 10:20:30");
 
-      string file = Export(store.Export, "total.csv");
       HeapStats.HeapStatsStore imported = new HeapStats.HeapStatsStore();
-      imported.Import(file);
+      imported.Import(Export(store.Export, "total.csv"));
       Assert.Equal(store.heapStatCollection.Select(e => e.TotalHeap + "," + e.MaxFreeNode + "," + e.FreeHeap + "," + e.TimeStamp),
                    imported.heapStatCollection.Select(e => e.TotalHeap + "," + e.MaxFreeNode + "," + e.FreeHeap + "," + e.TimeStamp));
       Assert.Equal(50, imported.heapStatCollection[1].HeapFragIndexInPercent);

@@ -128,11 +128,12 @@ namespace ConnectAL.Interop
             {
                 uint upper = (uint)Setting("mallocProfile/bucketSize" + i);
                 List<string> inBucket = UsedRows.Where(r => Size(r) > lower && Size(r) <= upper).ToList();
+                uint bytes = Sum(inBucket);
                 uint[] hwm;
                 if (!bucketHighWater.TryGetValue(i, out hwm)) bucketHighWater[i] = hwm = new uint[2];
                 hwm[0] = Math.Max(hwm[0], (uint)inBucket.Count);
-                hwm[1] = Math.Max(hwm[1], Sum(inBucket));
-                buckets.Add(upper + ":" + inBucket.Count + ":" + hwm[0] + ":" + Sum(inBucket) + ":" + hwm[1]);
+                hwm[1] = Math.Max(hwm[1], bytes);
+                buckets.Add(upper + ":" + inBucket.Count + ":" + hwm[0] + ":" + bytes + ":" + hwm[1]);
                 lower = upper;
             }
             return buckets;

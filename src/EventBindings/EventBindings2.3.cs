@@ -207,9 +207,9 @@ namespace EventBindings
             /// </summary>
             internal void Invoke()
             {
-                // The list is refreshed before the new file is selected, so that the new name is
-                // already among the items when it becomes the selection.
-                window.RefreshDumpFilesList<Unit>(null);
+                // The list is rebound here, not queued, before the new file is selected, so that
+                // the new name is already among the items when it becomes the selection.
+                new HeapDumpsSourceBinder(window).Invoke();
                 window.heapDumpButton.IsEnabled = true;
                 window.heapDumpButton.Visibility = Visibility.Visible;
 

@@ -207,6 +207,8 @@ namespace HeapAnalyzer
 
                 System.Collections.IEnumerable itemsSource = (System.Collections.IEnumerable)(object)heapStatCollection;
 
+                // Cleared first: assigning the same list again would leave the grid unchanged.
+                itemsControl.ItemsSource = null;
                 itemsControl.ItemsSource = itemsSource;
 
                 int count = heapStatCollection.Count;
@@ -236,6 +238,7 @@ namespace HeapAnalyzer
 
                     System.Collections.IEnumerable itemsSource2 = (System.Collections.IEnumerable)(object)heapStatCollection2;
 
+                    itemsControl2.ItemsSource = null;
                     itemsControl2.ItemsSource = itemsSource2;
 
                     int count2 = heapStatCollection2.Count;
@@ -263,6 +266,7 @@ namespace HeapAnalyzer
 
                         System.Collections.IEnumerable itemsSource3 = (System.Collections.IEnumerable)(object)heapStatCollection3;
 
+                        itemsControl3.ItemsSource = null;
                         itemsControl3.ItemsSource = itemsSource3;
 
                         int count3 = heapStatCollection3.Count;

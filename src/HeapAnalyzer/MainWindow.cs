@@ -2836,11 +2836,9 @@ namespace HeapAnalyzer {
             string commandLine = Environment.CommandLine;
             try
             {
-                // Skips ".exe" plus one more character, the closing quote or the separating space.
-                // For `"Tool.exe" 12`, the index of ".exe" plus 5 lands after the quote, and Trim
-                // leaves "12".
-                int argsStart = commandLine.IndexOf(".exe") + 5;
-                string args = commandLine.Substring(argsStart).Trim();
+                // The arguments are what follows the program's own path, the first element.
+                string[] cmdArgs = Environment.GetCommandLineArgs();
+                string args = string.Join(" ", cmdArgs, 1, cmdArgs.Length - 1).Trim();
                 if (args.Length > 0)
                 {
                     string[] argParts = args.Split(' ');

@@ -677,12 +677,13 @@ public class ListEntry {
 
 
   /// <summary>
-  /// Write-only. The new text is kept only if it parses as an Int32 in the mode chosen by isHex;
+  /// Reads back the kept text. The new text is kept only if it parses as an Int32 in the mode chosen by isHex;
   /// otherwise the old value stays and a debug line is logged. The parsed number itself is
   /// discarded. Decimal mode accepts "-5" but rejects "4294967295". Hex mode accepts "FF" and
   /// "FFFFFFFF" but rejects "0xFF", because HexNumber allows no prefix or sign.
   /// </summary>
   public string EntryString {
+    get { return myEntry; }
     set {
       bool success =
         true;

@@ -73,7 +73,7 @@ namespace ConnectAL.Interop
             SimTarget target = SimTarget.Find(handle);
             if (target == null) return NoSuchTarget;
             if (!File.Exists(package)) return NotFound;
-            target.Modules.Add(Path.GetFileName(package).Split('_')[0]);
+            target.Modules.Add(Path.GetFileName(package.Replace('\\', '/')).Split('_')[0]);
             if (progress != null) progress(handle, user, 100, package);
             return 0;
         }

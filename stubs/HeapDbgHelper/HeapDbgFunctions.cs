@@ -99,7 +99,8 @@ namespace HeapDbgHelper.interop
         {
             SimTarget target = SimTarget.Find(handle);
             if (target == null) return NoSuchTarget;
-            List<string> buckets = target.Buckets();
+            List<string> buckets;
+            lock (target) buckets = target.Buckets();
             byte[] text = System.Text.Encoding.ASCII.GetBytes(string.Join(";", buckets.GetRange(0, Math.Min(count, buckets.Count))));
             size = Math.Min(text.Length, buf.Length);
             Array.Copy(text, buf, size);

@@ -453,8 +453,8 @@ namespace EventBindings
                 // Appends the text exactly as given. Any line break has to be part of line
                 // already.
                 window.logWindow.AppendText(line);
-                // Scrolls the log down one line so that recent text moves into view.
-                window.logWindow.LineDown();
+                // Scrolls the log to its end so that the newest text is in view.
+                window.logWindow.ScrollToEnd();
             }
         }
 

@@ -23,6 +23,11 @@ namespace HeapAnalyzer.Tests {
       BucketsInfo.BucketsInfoEntry back = Assert.Single(imported.bucketsInfoCollection);
       Assert.Equal(Rows(entry), Rows(back));
       Assert.Equal(entry.currentTime.ToString(), back.currentTime.ToString());
+
+      // An imported store exports its buckets before any live read.
+      BucketsInfo.BucketsInfoStore again = new BucketsInfo.BucketsInfoStore();
+      again.Import(Export(imported.Export, "buckets-again.csv"));
+      Assert.Equal(Rows(entry), Rows(Assert.Single(again.bucketsInfoCollection)));
     }
 
     [Fact]
@@ -37,9 +42,10 @@ namespace HeapAnalyzer.Tests {
     }
 
     [Fact]
-    public void BucketCountOfAnUnknownTargetIsZeroAndLogged() {
+    public void BucketCountOfAnUnknownTargetIsZeroAndLoggedAndItsReadHasNoBuckets() {
       Assert.Equal(0, new BucketsInfo.BucketsInfoStore().TotalNumberofBuckets(7));
       Assert.Contains("Get total number of Buckets failed. error code: 2", TestEnv.Logged);
+      Assert.Empty(new BucketsInfo.BucketsInfoStore().GetCurrentBucketsInfo(7).bucketsCollection);
     }
 
     [Fact]
@@ -82,6 +88,28 @@ namespace HeapAnalyzer.Tests {
       // Two fields short of a second bucket: that partial bucket is dropped.
       Assert.Equal(new[] { "16,1,1,16,16" }, Rows(Assert.Single(buckets.bucketsInfoCollection)));
       Assert.Contains("Warning! Mising column headers.", TestEnv.Logged);
+    }
+
+    [Fact]
+    public void ImportsWithABadNumberKeepTheEarlierSamples() {
+      string bad = TestEnv.File("bad-number.csv", "abc,abc,abc,abc,abc,abc,abc");
+      PageHeapStats.PageHeapStatCollector page = new PageHeapStats.PageHeapStatCollector();
+      page.AddPageHeapEntry(4096, 8192, "2026-12-14 10:20:30");
+      page.Import(bad);
+      Assert.Single(page.PageHeapStatCollection);
+      SplitHeapStats.SplitHeapStatsStore split = new SplitHeapStats.SplitHeapStatsStore();
+      split.AddSplitHeapStatsEntry(1, 2, 3, 4, 5, 6, "2026-12-14 10:20:30");
+      split.Import(bad);
+      Assert.Single(split.heapStatCollection);
+      HeapStats.HeapStatsStore total = new HeapStats.HeapStatsStore();
+      total.AddHeapStatsEntry(4096, 512, 1024, "2026-12-14 10:20:30");
+      total.Import(bad);
+      Assert.Single(total.heapStatCollection);
+      ModuleMemStats.ModuleStatsStore modules = new ModuleMemStats.ModuleStatsStore();
+      modules.AddMemClassEntryFromLog(new[] { "APPLET 0x1005000 fs:/mod/a/a.mod: 1/2 bytes" }, "2026-12-14 10:20:30");
+      modules.Import(bad);
+      Assert.Equal(new[] { "0x1005000 fs:/mod/a/a.mod 2" }, Runs(modules));
+      Assert.Contains(TestEnv.Logged, l => l.EndsWith(" while importing page Heap stats"));
     }
 
     static string Export(System.Action<string> export, string name) {

@@ -205,13 +205,18 @@ namespace HeapAnalyzer
       {
         try
         {
-          // Parse failures and overflow fall back to the default. A negative value is made
+          // Parse failures, overflow and zero fall back to the default. A negative value is made
           // positive, e.g. "-30" becomes 30, and values above maxFrequency are capped.
           num1 = Convert.ToInt32(data);
           if (num1 < 0)
           {
             num1 = -num1;
             Log.Debug.Invoke("Frequency not a positive value. Setting to positive: " + num1.ToString());
+          }
+          if (num1 == 0)
+          {
+            num1 = this.defaultFrequency;
+            Log.Debug.Invoke("Frequency not a positive value. Setting to default: " + num1.ToString());
           }
           if (num1 > this.maxFrequency)
           {
@@ -333,7 +338,8 @@ namespace HeapAnalyzer
         {
           List<BucketsInfo.BucketsInfoEntry> collection = this.bucketsInfoObj.bucketsInfoCollection;
           BucketsInfo.BucketsInfoEntry objectValue = currentBucketsInfo;
-          collection.Add(objectValue);
+          // Added on the window's thread, which alone binds, clears and reads the list.
+          this.btnHeapStatStart.Dispatcher.Invoke(new Action(() => collection.Add(objectValue)));
         }
         else
         {

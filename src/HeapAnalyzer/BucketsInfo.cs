@@ -203,13 +203,16 @@ namespace HeapAnalyzer
                 // Also updates numBuckets, which Export later uses to decide how many columns to
                 // write.
                 this.numBuckets = TotalNumberofBuckets(nCAL_Id);
-                Char[] bucketsData = new Char[Marshal.SizeOf(typeof(Char)) * 100 * this.numBuckets];
-
-                int manibufsize = Marshal.SizeOf(bucketsData[0]) * bucketsData.Length;
-                byte[] bufData = new byte[manibufsize];
 
                 try
                 {
+                    // With no buckets the buffer is empty and sizing it throws here, so the entry
+                    // is returned with no buckets.
+                    Char[] bucketsData = new Char[Marshal.SizeOf(typeof(Char)) * 100 * this.numBuckets];
+
+                    int manibufsize = Marshal.SizeOf(bucketsData[0]) * bucketsData.Length;
+                    byte[] bufData = new byte[manibufsize];
+
                     int maniCALerr = HeapDbgHelper.interop.HeapDbgFunctions.GetBucketInfo(nCAL_Id, this.numBuckets,
                                                                             bufData, ref bufDataSize);
                     if (maniCALerr == 0)
@@ -254,6 +257,7 @@ namespace HeapAnalyzer
                  }
 
                  bucketsEntry.SetTimeStamp(timeStamp);
+                 this.numBuckets = bucketsEntry.bucketsCollection.Count;
                 
                 BucketsInfoEntry entry = bucketsEntry;
                 bucketsInfoCollection.Add(entry);
@@ -335,6 +339,7 @@ namespace HeapAnalyzer
                             // When the loop ends, j equals fields3.Length-1, so this reads the
                             // last field. A line with a single field goes straight here.
                             bucketsEntry.SetTimeStamp(fields3[j]);
+                            this.numBuckets = bucketsEntry.bucketsCollection.Count;
 
                             BucketsInfo.BucketsInfoEntry entry = bucketsEntry;
                             bucketsInfoCollection.Add(entry);
@@ -348,8 +353,8 @@ namespace HeapAnalyzer
             }
 
             /// <summary>
-            /// Writes columns for numBuckets buckets, which comes from the most recent live read.
-            /// Before any read it is 0, so only time stamps are written.
+            /// Writes columns for numBuckets buckets, up to five, which comes from the most recent
+            /// live read or added entry. Before either it is 0, so only time stamps are written.
             /// </summary>
             public void Export(string fileName)
             {
@@ -357,11 +362,11 @@ namespace HeapAnalyzer
                 {
                     System.IO.FileStream fstream = new System.IO.FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
 
-                    System.IO.StreamWriter ostream = new System.IO.StreamWriter(fstream);
+                    using System.IO.StreamWriter ostream = new System.IO.StreamWriter(fstream);
                     ostream.AutoFlush = true;
 
                     String data = "";
-                    for (int i = 0; i < this.numBuckets; i++)
+                    for (int i = 0; i < Math.Min(this.numBuckets, 5); i++)
                     {
                         data = data + "Bucket " + i.ToString() + " Bucket Size (bytes), Total Alloc, Alloc HWM, Total Size (bytes), Size HWM (bytes), ";
                     }

@@ -29,11 +29,12 @@ namespace HeapAnalyzer
             public uint FreeHeap { get { return nFreeHeap; } }
 
             /// <summary>
-            /// 100 minus the largest free node as a share of all free heap, as for the split heap.
+            /// 100 minus the largest free node as a share of all free heap, as for the split heap; a
+            /// zero free heap is divided as 1.
             /// </summary>
             public int HeapFragIndexInPercent
             {
-                get { return 100 - (int)Math.Round((double)this.nMaxFreeNode / (double)this.nFreeHeap * 100); }
+                get { return 100 - (int)Math.Round((double)this.nMaxFreeNode / (double)(this.nFreeHeap == 0 ? 1 : this.nFreeHeap) * 100); }
             }
 
             public DateTime TimeStamp { get { return currentTime; } }
@@ -122,7 +123,8 @@ namespace HeapAnalyzer
             }
 
             /// <summary>
-            /// Replaces the collection with the file's rows; the header is the line with "Total".
+            /// Replaces the collection with the file's rows, once all were read; the header is the
+            /// line with "Total".
             /// </summary>
             public void Import(string fileName)
             {
@@ -135,15 +137,17 @@ namespace HeapAnalyzer
                         Log.Debug.Invoke("Warning! Mising column headers.");
 
                     string[] dataLines = File.ReadLines(fileName).Where(line => !line.Contains("Total")).ToArray();
-                    this.heapStatCollection.Clear();
+                    HeapStatsStore imported = new HeapStatsStore();
                     foreach (string dataLine in dataLines.Where(line => line.Length > 0))
                     {
                         string[] fields = dataLine.Split(',');
                         if (fields.Length >= 4)
-                            AddHeapStatsEntry(Convert.ToUInt32(fields[0]), Convert.ToUInt32(fields[1]), Convert.ToUInt32(fields[2]), fields[3]);
+                            imported.AddHeapStatsEntry(Convert.ToUInt32(fields[0]), Convert.ToUInt32(fields[1]), Convert.ToUInt32(fields[2]), fields[3]);
                         else
                             Log.Debug.Invoke("Incorrect data format for importing heap stats.");
                     }
+                    this.heapStatCollection.Clear();
+                    this.heapStatCollection.AddRange(imported.heapStatCollection);
                 }
                 catch (Exception e)
                 {

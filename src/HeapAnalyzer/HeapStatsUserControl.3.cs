@@ -31,7 +31,8 @@ public partial class HeapStatsUserControl : UserControl
             nCAL_Id = 1;
         else
         {
-            nCAL_Id = Convert.ToUInt32(tbHeapStatsCAL_Id.Text);
+            if (!uint.TryParse(tbHeapStatsCAL_Id.Text, out nCAL_Id))
+                return;
             //limit it to 13 bits
             nCAL_Id = nCAL_Id & 0x1fff;
         }

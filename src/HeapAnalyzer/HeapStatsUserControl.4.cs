@@ -58,9 +58,10 @@ public partial class HeapStatsUserControl : UserControl
             nCAL_Id = 1;
         else
         {
-            // Convert.ToUInt32 throws on text that is not a non-negative number or is above uint
-            // range; empty text never reaches here.
-            nCAL_Id = Convert.ToUInt32(tbHeapStatsCAL_Id.Text);
+            // Text that is not a non-negative number within uint range runs nothing; empty text
+            // never reaches here.
+            if (!uint.TryParse(tbHeapStatsCAL_Id.Text, out nCAL_Id))
+                return;
             //limit it to 13 bits
             nCAL_Id = nCAL_Id & 0x1fff;
         }
@@ -73,13 +74,13 @@ public partial class HeapStatsUserControl : UserControl
         // BeginInvoke queues the grid update behind pending UI work.
         worker.RunWorkerCompleted += (s, args) => this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(() =>
         {
+            // Clearing ItemsSource first makes the grid rebind even when the same collection
+            // instance is assigned again, and leaves it empty when this run found nothing.
+            this.dGridHeapStat.ItemsSource = null;
             var heapStats = this.heapStatsObj.heapStatCollection;
             int count = heapStats.Count;
             if (count > 0)
             {
-                // Clearing ItemsSource first makes the grid rebind even when the same collection
-                // instance is assigned again.
-                this.dGridHeapStat.ItemsSource = null;
                 this.dGridHeapStat.ItemsSource = heapStats;
                 // Scrolls to the last item, the newest entry; the count check keeps an empty
                 // collection from indexing at -1.
@@ -114,7 +115,8 @@ public partial class HeapStatsUserControl : UserControl
             nCAL_Id = 1;
         else
         {
-            nCAL_Id = Convert.ToUInt32(tbHeapStatsCAL_Id.Text);
+            if (!uint.TryParse(tbHeapStatsCAL_Id.Text, out nCAL_Id))
+                return;
             //limit it to 13 bits
             nCAL_Id = nCAL_Id & 0x1fff;
         }

@@ -512,7 +512,7 @@ namespace HeapAnalyzer
         }
 
         /// <summary>
-        /// Turns the combo box text into a polling interval in seconds within 0..maxFrequency. It
+        /// Turns the combo box text into a polling interval in seconds within 1..maxFrequency. It
         /// never throws for a non-null string.
         /// </summary>
         internal int checkAndReturnValidFreq(string data)
@@ -522,7 +522,7 @@ namespace HeapAnalyzer
             // Any text containing "Frequency" is treated as no value entered, and the default is
             // used. Otherwise a negative number is negated ("-30" becomes 30), anything above
             // maxFrequency is clamped ("250000" becomes 100000), and text that is not an integer
-            // falls back to the default. Zero passes through unchanged.
+            // falls back to the default, as does zero.
             bool notSpecified = data.Contains("Frequency");
 
             int result;
@@ -548,6 +548,15 @@ namespace HeapAnalyzer
                         frequency *= -1;
 
                         Log.Debug.Invoke("Frequency not a positive value. Setting to positive: " + frequency.ToString());
+                    }
+
+                    bool isZero = frequency == 0;
+
+                    if (isZero)
+                    {
+                        frequency = this.defaultFrequency;
+
+                        Log.Debug.Invoke("Frequency not a positive value. Setting to default: " + frequency.ToString());
                     }
 
                     bool isTooBig = frequency > this.maxFrequency;
@@ -968,7 +977,9 @@ namespace HeapAnalyzer
 
                     HeapStats.HeapStatEntry item = currentHeapStats;
 
-                    store.heapStatCollection.Add(item);
+                    // The grid binds and clears the list on the UI thread, so the reading is added
+                    // there too.
+                    this.btnHeapStatStart.Dispatcher.Invoke(new System.Action(() => store.heapStatCollection.Add(item)));
                 }
                 else
                 {
@@ -1032,7 +1043,7 @@ namespace HeapAnalyzer
 
                     SplitHeapStats.SplitHeapStatsEntry item = currentHeapStats;
 
-                    store.heapStatCollection.Add(item);
+                    this.btnHeapStatStart.Dispatcher.Invoke(new System.Action(() => store.heapStatCollection.Add(item)));
                 }
                 else
                 {
@@ -1078,7 +1089,7 @@ namespace HeapAnalyzer
 
                     PageHeapStats.PageHeapStatEntry item = currentPageHeapStats;
 
-                    store.PageHeapStatCollection.Add(item);
+                    this.btnHeapStatStart.Dispatcher.Invoke(new System.Action(() => store.PageHeapStatCollection.Add(item)));
                 }
                 else
                 {

@@ -1858,7 +1858,7 @@ namespace HeapAnalyzer {
                 // imports in the same second get the same name.
                 string importFileName = "Imported_Dump_" + DateTime.Now.ToString("MMMdd_HHmmss") + ".csv";
                 string importPath = HeapAnalyzerPaths.DumpDirectory + "\\" + importFileName;
-                System.IO.StreamWriter sw = new System.IO.StreamWriter(importPath);
+                using System.IO.StreamWriter sw = new System.IO.StreamWriter(importPath);
                 // The "=" in this message is what messageHandlerForBckGrndThread splits on to
                 // remember the new file's name.
                 this.messageHandlerForBckGrndThread("New Import Filename = " + importFileName);
@@ -1939,6 +1939,9 @@ namespace HeapAnalyzer {
                     ++lineIndex;
                 }
 
+                // Records completed since the last write, when the input ends first, are written
+                // too; a record left without its trailer is not.
+                sw.Write(pending.Substring(0, pending.LastIndexOf('\n') + 1));
                 // With no record read, the partial file is deleted, and an empty name is sent so
                 // that messageHandlerForBckGrndThread resets importDumpFileName.
                 if (nodesImported < 1)
@@ -2424,9 +2427,9 @@ namespace HeapAnalyzer {
                     data = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox.IsChecked == true ? "1" : "0";
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "global/enableMallocProfiling", data);
                     status = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox.IsChecked != true ? HeapDbgFunctions.SetConfigSettings((uint)calId, "mallocProfile/keepDefaultBucketSize", "0") : HeapDbgFunctions.SetConfigSettings((uint)calId, "mallocProfile/keepDefaultBucketSize", "1");
-                    // Settings go to the device one at a time. If this parse throws, the settings
-                    // already written stay on the device and the rest are not sent.
-                    int totalBuckets = int.Parse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox.Text);
+                    // Settings go to the device one at a time. A count that is not a number reads
+                    // as 0, so its list is not sent and the rest still are.
+                    int.TryParse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox.Text, out int totalBuckets);
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "mallocProfile/totalBuckets", LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox.Text);
                     int previousBucketSize = 0;
                     // The bucket sizes are sent only when the list holds exactly totalBuckets
@@ -2438,8 +2441,9 @@ namespace HeapAnalyzer {
                             ListEntry listEntry = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ListEntry>(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.Items[bucket - 1]);
                             // The minimum is the last accepted size, so sizes must not go down,
                             // and equal passes. With 16, 32, 24, 64, bucket 3 is logged and
-                            // skipped, and 64 is then checked against 32.
-                            if (!this.Validate(listEntry.myEntry, previousBucketSize, int.MaxValue, false, false))
+                            // skipped, and 64 is then checked against 32. A blank entry, which
+                            // Validate accepts, is skipped too.
+                            if (listEntry.myEntry.Length == 0 || !this.Validate(listEntry.myEntry, previousBucketSize, int.MaxValue, false, false))
                             {
                                 Log.Debug.Invoke("Bucket " + bucket.ToString() +
                                                  "is invalid, it must be valid integer and it must be greater than the previous bucket");
@@ -2468,13 +2472,13 @@ namespace HeapAnalyzer {
                         nodeDebugType += 4;
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "nodeDebug/nodeDebugType", nodeDebugType.ToString());
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "nodeDebug/totalSizes", LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox.Text);
-                    int totalNodes = int.Parse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox.Text);
+                    int.TryParse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox.Text, out int totalNodes);
                     if (totalNodes == LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.Items.Count)
                     {
                         for (int node = 1; node <= totalNodes; node++)
                         {
                             ListEntry listEntry = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ListEntry>(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.Items[node - 1]);
-                            if (!this.Validate(listEntry.myEntry, 0, int.MaxValue, false, false))
+                            if (listEntry.myEntry.Length == 0 || !this.Validate(listEntry.myEntry, 0, int.MaxValue, false, false))
                                 Log.Debug.Invoke("Node " + node.ToString() + "is invalid, it must be valid integer");
                             else
                                 status = HeapDbgFunctions.SetConfigSettings((uint)calId, "nodeDebug/size" + node.ToString(), listEntry.myEntry);
@@ -2485,14 +2489,14 @@ namespace HeapAnalyzer {
                     data = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox.IsChecked == true ? "1" : "0";
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "nodeDebug/enableClassIdMapping", data);
                     status = HeapDbgFunctions.SetConfigSettings((uint)calId, "nodeDebug/totalClassIds", LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox.Text);
-                    int totalClassIds = int.Parse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox.Text);
+                    int.TryParse(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox.Text, out int totalClassIds);
                     if (totalClassIds == LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.Items.Count)
                     {
                         for (int classIdIndex = 1; classIdIndex <= totalClassIds; classIdIndex++)
                         {
                             ListEntry listEntry = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ListEntry>(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.Items[classIdIndex - 1]);
                             string myEntry = listEntry.myEntry;
-                            if (!this.Validate(myEntry, 0, int.MaxValue, true, false))
+                            if (myEntry.Length == 0 || !this.Validate(myEntry, 0, int.MaxValue, true, false))
                             {
                                 Log.Debug.Invoke("Node " + classIdIndex.ToString() + "is invalid, it must be valid hex number");
                             }
@@ -2611,6 +2615,7 @@ namespace HeapAnalyzer {
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.IsEnabled = false;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox.IsEnabled = false;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.IsEnabled = false;
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox.IsEnabled = false;
             }
         }
 

@@ -134,8 +134,8 @@ namespace HeapAnalyzer
             }
 
             /// <summary>
-            /// Replaces the collection with the file's rows; consecutive rows of one time stamp
-            /// make one run.
+            /// Replaces the collection with the file's rows, once all were read; consecutive rows of
+            /// one time stamp make one run.
             /// </summary>
             public void Import(string fileName)
             {
@@ -144,7 +144,7 @@ namespace HeapAnalyzer
                     string[] lines = File.ReadLines(fileName).ToArray();
                     if (!lines.Any(line => line.StartsWith("Class Id")))
                         Log.Debug.Invoke("Warning! Header is missing for the imported file.");
-                    this.CollRunningModuleMemStats.Clear();
+                    List<CollectionMemUsagePerClassEntry> runs = new List<CollectionMemUsagePerClassEntry>();
                     CollectionMemUsagePerClassEntry run = null;
                     string runTime = null;
                     foreach (string dataLine in lines.Where(line => line.Length > 0 && !line.StartsWith("Class Id")))
@@ -159,10 +159,12 @@ namespace HeapAnalyzer
                         {
                             run = new CollectionMemUsagePerClassEntry();
                             run.SetTimeStamp(runTime = fields[3]);
-                            this.CollRunningModuleMemStats.Add(run);
+                            runs.Add(run);
                         }
                         run.CollMUPCE.Add(new MemUsagePerClassEntry(fields[0], fields[1], Convert.ToUInt32(fields[2])));
                     }
+                    this.CollRunningModuleMemStats.Clear();
+                    this.CollRunningModuleMemStats.AddRange(runs);
                 }
                 catch (Exception e)
                 {

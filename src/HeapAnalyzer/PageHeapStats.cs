@@ -128,7 +128,7 @@ namespace HeapAnalyzer
                 {
                     // FileMode.Create truncates an existing file of the same name.
                     FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-                    StreamWriter sw = new StreamWriter(fs);
+                    using StreamWriter sw = new StreamWriter(fs);
                     sw.AutoFlush = true;
 
                     sw.WriteLine("Page Heap Continuouse Free (Bytes),Page Heap Total Free (Bytes),Time Stamp");
@@ -180,9 +180,9 @@ namespace HeapAnalyzer
                     // contained that word would be skipped.
                     var lines = (from x in File.ReadLines(fileName) where (!x.Contains("Page")) select x).ToArray();
 
-                    // Existing samples are replaced, not merged; the clear happens only after the
-                    // file was read, so a read failure above leaves the collection intact.
-                    PageHeapStatCollection.Clear();
+                    // Existing samples are replaced, not merged, and only once every row was read,
+                    // so a read failure or a bad row leaves the collection intact.
+                    List<PageHeapStatEntry> imported = new List<PageHeapStatEntry>();
 
                     for (int i = 0; i < lines.Length; i++)
                     {
@@ -205,7 +205,7 @@ namespace HeapAnalyzer
                                                                    Convert.ToUInt32(strAllEntries[1]),0);
 
                                 entry.SetTimeStamp(strAllEntries[2]);
-                                PageHeapStatCollection.Add(entry);
+                                imported.Add(entry);
 
                             }
                             else
@@ -215,7 +215,8 @@ namespace HeapAnalyzer
 
                         }
                     }
-
+                    PageHeapStatCollection.Clear();
+                    PageHeapStatCollection.AddRange(imported);
 
                 }
                 catch (Exception ex)

@@ -53,15 +53,14 @@ namespace HeapAnalyzer
 
             /// <summary>
             /// Fragmentation is 100 minus the largest free node as a share of all free small heap.
-            /// With max free node 300 and free heap 1000, 300/1000*100 = 30, so this gives 70. When
-            /// nFreeSmallHeap is 0, the double division gives NaN or infinity before the cast to
-            /// int.
+            /// With max free node 300 and free heap 1000, 300/1000*100 = 30, so this gives 70. A
+            /// zero free heap is divided as 1, so no NaN or infinity reaches the cast to int.
             /// </summary>
             public int SmallHeapFragIndexInPercent
             {
                 get
                     {
-                        return 100 - (int)Math.Round((double)this.nMaxFreeSmallNode / (double)this.nFreeSmallHeap * 100);
+                        return 100 - (int)Math.Round((double)this.nMaxFreeSmallNode / (double)(this.nFreeSmallHeap == 0 ? 1 : this.nFreeSmallHeap) * 100);
                     }
             }
 
@@ -73,7 +72,7 @@ namespace HeapAnalyzer
             {
                 get
                 {
-                    return 100 - (int)Math.Round((double)this.nMaxFreeBigNode / (double)this.nFreeBigHeap * 100);
+                    return 100 - (int)Math.Round((double)this.nMaxFreeBigNode / (double)(this.nFreeBigHeap == 0 ? 1 : this.nFreeBigHeap) * 100);
                 }
             }
 
@@ -228,7 +227,7 @@ namespace HeapAnalyzer
 
                     // AutoFlush pushes each row to the file as it is written, so rows written
                     // before an exception are kept.
-                    System.IO.StreamWriter ostream = new System.IO.StreamWriter(fstream);
+                    using System.IO.StreamWriter ostream = new System.IO.StreamWriter(fstream);
                     ostream.AutoFlush = true;
                     // The header must keep the word "Total" because Import uses it to tell the
                     // header apart from data lines.
@@ -269,7 +268,7 @@ namespace HeapAnalyzer
             /// <summary>
             /// Replaces the whole collection with the rows in the file. Imported entries get
             /// nCAL_ID 0. If the file cannot be read or a number fails to convert, the error is
-            /// logged and only the rows added so far remain.
+            /// logged and the collection is left as it was.
             /// </summary>
             public void Import(string fileName)
             {
@@ -299,7 +298,7 @@ namespace HeapAnalyzer
                                        where !line.Contains("Total")
                                        select line).ToArray<string>();
 
-                    this.heapStatCollection.Clear();
+                    List<SplitHeapStatsEntry> imported = new List<SplitHeapStatsEntry>();
                     
                     for (int i = 0; i < bucketsData.Length; i++)
                     {
@@ -325,7 +324,7 @@ namespace HeapAnalyzer
                                                                 0);
                                 entry.SetTimeStamp(fields[6]);
 
-                                this.heapStatCollection.Add(entry);
+                                imported.Add(entry);
                             }
                             else
                             {
@@ -333,6 +332,8 @@ namespace HeapAnalyzer
                             }
                         }
                     }
+                    this.heapStatCollection.Clear();
+                    this.heapStatCollection.AddRange(imported);
                 }
                 catch (Exception e)
                 {

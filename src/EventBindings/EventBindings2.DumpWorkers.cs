@@ -101,9 +101,9 @@ namespace EventBindings
             }
         }
 
-        internal class DoWorkHandlerFactory2 : FSharpFunc<FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>>, DoWorkEventHandler>
+        internal class DoWorkHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>>, DoWorkEventHandler>
         {
-            internal DoWorkHandlerFactory2()
+            internal DoWorkHandlerFactory()
             {
             }
 
@@ -181,9 +181,9 @@ namespace EventBindings
             }
         }
 
-        internal class RunWorkerCompletedHandlerFactory2 : FSharpFunc<FSharpFunc<object, FSharpFunc<RunWorkerCompletedEventArgs, Unit>>, RunWorkerCompletedEventHandler>
+        internal class RunWorkerCompletedHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<RunWorkerCompletedEventArgs, Unit>>, RunWorkerCompletedEventHandler>
         {
-            internal RunWorkerCompletedHandlerFactory2()
+            internal RunWorkerCompletedHandlerFactory()
             {
             }
 
@@ -562,11 +562,11 @@ namespace EventBindings
             }
         }
 
-        internal class DoWorkSubscriberAlt : FSharpFunc<DoWorkEventHandler, Unit>
+        internal class ImportDoWorkSubscriber : FSharpFunc<DoWorkEventHandler, Unit>
         {
             public BackgroundWorker worker;
 
-            internal DoWorkSubscriberAlt(BackgroundWorker worker)
+            internal ImportDoWorkSubscriber(BackgroundWorker worker)
             {
                 this.worker = worker;
             }
@@ -578,11 +578,11 @@ namespace EventBindings
             }
         }
 
-        internal class DoWorkUnsubscriberAlt : FSharpFunc<DoWorkEventHandler, Unit>
+        internal class ImportDoWorkUnsubscriber : FSharpFunc<DoWorkEventHandler, Unit>
         {
             public BackgroundWorker worker;
 
-            internal DoWorkUnsubscriberAlt(BackgroundWorker worker)
+            internal ImportDoWorkUnsubscriber(BackgroundWorker worker)
             {
                 this.worker = worker;
             }
@@ -594,11 +594,11 @@ namespace EventBindings
             }
         }
 
-        internal sealed class DoWorkCallbackAdapterAlt
+        internal sealed class ImportDoWorkCallbackAdapter
         {
             public FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>> callback;
 
-            public DoWorkCallbackAdapterAlt(FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>> callback)
+            public ImportDoWorkCallbackAdapter(FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -609,15 +609,15 @@ namespace EventBindings
             }
         }
 
-        internal class DoWorkHandlerFactoryAlt : FSharpFunc<FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>>, DoWorkEventHandler>
+        internal class ImportDoWorkHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>>, DoWorkEventHandler>
         {
-            internal DoWorkHandlerFactoryAlt()
+            internal ImportDoWorkHandlerFactory()
             {
             }
 
             public override DoWorkEventHandler Invoke(FSharpFunc<object, FSharpFunc<DoWorkEventArgs, Unit>> callback)
             {
-                return new DoWorkEventHandler(new DoWorkCallbackAdapterAlt(callback).Invoke);
+                return new DoWorkEventHandler(new ImportDoWorkCallbackAdapter(callback).Invoke);
             }
         }
 
@@ -640,11 +640,11 @@ namespace EventBindings
             }
         }
 
-        internal class RunWorkerCompletedSubscriberAlt : FSharpFunc<RunWorkerCompletedEventHandler, Unit>
+        internal class ImportCompletedSubscriber : FSharpFunc<RunWorkerCompletedEventHandler, Unit>
         {
             public BackgroundWorker worker;
 
-            internal RunWorkerCompletedSubscriberAlt(BackgroundWorker worker)
+            internal ImportCompletedSubscriber(BackgroundWorker worker)
             {
                 this.worker = worker;
             }
@@ -656,11 +656,11 @@ namespace EventBindings
             }
         }
 
-        internal class RunWorkerCompletedUnsubscriberAlt : FSharpFunc<RunWorkerCompletedEventHandler, Unit>
+        internal class ImportCompletedUnsubscriber : FSharpFunc<RunWorkerCompletedEventHandler, Unit>
         {
             public BackgroundWorker worker;
 
-            internal RunWorkerCompletedUnsubscriberAlt(BackgroundWorker worker)
+            internal ImportCompletedUnsubscriber(BackgroundWorker worker)
             {
                 this.worker = worker;
             }

@@ -20,10 +20,10 @@ namespace EventBindings
         /// Turns "subscribe this delegate to the button's Click" into an F# function value, so
         /// attaching can be passed around like any other function.
         /// </summary>
-        internal class ButtonClickAttacher3 : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        internal class SharedButtonClickAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
             public System.Windows.Controls.Button eventTarget;
-            internal ButtonClickAttacher3(System.Windows.Controls.Button eventTarget)
+            internal SharedButtonClickAttacher(System.Windows.Controls.Button eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
@@ -36,13 +36,13 @@ namespace EventBindings
             }
         }
         /// <summary>
-        /// The undo of ButtonClickAttacher3 for the same button. It must get the delegate instance
+        /// The undo of SharedButtonClickAttacher for the same button. It must get the delegate instance
         /// that was attached.
         /// </summary>
-        internal class ButtonClickDetacher3 : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        internal class SharedButtonClickDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
             public System.Windows.Controls.Button eventTarget;
-            internal ButtonClickDetacher3(System.Windows.Controls.Button eventTarget)
+            internal SharedButtonClickDetacher(System.Windows.Controls.Button eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
@@ -82,9 +82,9 @@ namespace EventBindings
         /// Has no state, so one instance can create any number of RoutedEventHandler delegates.
         /// </summary>
         [Serializable]
-        internal class RoutedEventHandlerFactory2 : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
+        internal class RoutedEventHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
         {
-            internal RoutedEventHandlerFactory2()
+            internal RoutedEventHandlerFactory()
             {
             }
             public override System.Windows.RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)

@@ -11,12 +11,8 @@ namespace EventBindings
     internal static partial class EventBindings2
     {
 
-        internal partial class TotalBucketsTextChangedHolder : FSharpFunc<TextChangedEventArgs, Unit>
+        internal partial class TotalNodesTrackedTextChangedClosure : FSharpFunc<TextChangedEventArgs, Unit>
         {
-            /// <summary>
-            /// The name says buckets, but this forwards to the TotalNodesTracked box handler; the
-            /// call is what runs.
-            /// </summary>
             public override Unit Invoke(TextChangedEventArgs _arg66)
             {
                 // Only the args go through; the sender is not available to the handler.
@@ -64,12 +60,12 @@ namespace EventBindings
         }
 
         [Serializable, CompilationMapping(SourceConstructFlags.Closure), StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-        internal sealed class TextCompositionForwarder2
+        internal sealed class TextCompositionForwarder
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback;
 
-            public TextCompositionForwarder2(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
+            public TextCompositionForwarder(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -95,7 +91,7 @@ namespace EventBindings
             /// </summary>
             public override TextCompositionEventHandler Invoke(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
             {
-                return new TextCompositionEventHandler(new EventBindings2.TextCompositionForwarder2(callback).Invoke);
+                return new TextCompositionEventHandler(new EventBindings2.TextCompositionForwarder(callback).Invoke);
             }
         }
 
@@ -157,12 +153,12 @@ namespace EventBindings
         }
 
         [Serializable, CompilationMapping(SourceConstructFlags.Closure), StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-        internal sealed class TextChangedForwarder2
+        internal sealed class TextChangedForwarder
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback;
 
-            public TextChangedForwarder2(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback)
+            public TextChangedForwarder(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -184,7 +180,7 @@ namespace EventBindings
             {
                 // This builds a new delegate on every call, so keep the returned instance for
                 // detaching.
-                return new TextChangedEventHandler(new EventBindings2.TextChangedForwarder2(callback).Invoke);
+                return new TextChangedEventHandler(new EventBindings2.TextChangedForwarder(callback).Invoke);
             }
         }
 
@@ -242,12 +238,12 @@ namespace EventBindings
         }
 
         [Serializable, CompilationMapping(SourceConstructFlags.Closure), StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-        internal sealed class TextCompositionRelay2
+        internal sealed class TextCompositionRelay
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback;
 
-            public TextCompositionRelay2(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
+            public TextCompositionRelay(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -271,23 +267,23 @@ namespace EventBindings
             /// </summary>
             public override TextCompositionEventHandler Invoke(FSharpFunc<object, FSharpFunc<TextCompositionEventArgs, Unit>> callback)
             {
-                return new TextCompositionEventHandler(new EventBindings2.TextCompositionRelay2(callback).Invoke);
+                return new TextCompositionEventHandler(new EventBindings2.TextCompositionRelay(callback).Invoke);
             }
         }
 
         [Serializable]
-        internal class TotalBucketsPreviewInputHandler2 : FSharpFunc<TextCompositionEventArgs, Unit>
+        internal class DelayedFreeCountPreviewInputClosure : FSharpFunc<TextCompositionEventArgs, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
-            internal TotalBucketsPreviewInputHandler2(HeapAnalyzer.MainWindow @this)
+            internal DelayedFreeCountPreviewInputClosure(HeapAnalyzer.MainWindow @this)
             {
                 this.@this = @this;
             }
 
             /// <summary>
-            /// This uses the same target as the other TotalBuckets preview closures. The duplicates
-            /// differ only in which box they are attached to.
+            /// This uses the same target as TotalBucketsPreviewInputClosure. The two differ only in
+            /// which box they are attached to.
             /// </summary>
             public override Unit Invoke(TextCompositionEventArgs e)
             {
@@ -361,11 +357,11 @@ namespace EventBindings
         }
 
         [Serializable]
-        internal class TotalBucketsPreviewInputRelay2 : FSharpFunc<TextCompositionEventArgs, Unit>
+        internal class MemoryFenceSizePreviewInputClosure : FSharpFunc<TextCompositionEventArgs, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public HeapAnalyzer.MainWindow @this;
-            internal TotalBucketsPreviewInputRelay2(HeapAnalyzer.MainWindow @this)
+            internal MemoryFenceSizePreviewInputClosure(HeapAnalyzer.MainWindow @this)
             {
                 this.@this = @this;
             }
@@ -416,12 +412,12 @@ namespace EventBindings
         }
 
         [Serializable, CompilationMapping(SourceConstructFlags.Closure), StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-        internal sealed class TextChangedRelay2
+        internal sealed class TextChangedRelay
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback;
 
-            public TextChangedRelay2(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback)
+            public TextChangedRelay(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -445,7 +441,7 @@ namespace EventBindings
             /// </summary>
             public override TextChangedEventHandler Invoke(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback)
             {
-                return new TextChangedEventHandler(new EventBindings2.TextChangedRelay2(callback).Invoke);
+                return new TextChangedEventHandler(new EventBindings2.TextChangedRelay(callback).Invoke);
             }
         }
 
@@ -560,15 +556,15 @@ namespace EventBindings
         }
 
         /// <summary>
-        /// This pairs with TimerTickUnsubscriber3 on the same timer instance. Attaching through one
+        /// This pairs with DeviceLoggingTimerTickUnsubscriber on the same timer instance. Attaching through one
         /// timer and detaching through another leaves the handler running.
         /// </summary>
-        internal class TimerTickSubscriber3 : FSharpFunc<EventHandler, Unit>
+        internal class DeviceLoggingTimerTickSubscriber : FSharpFunc<EventHandler, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public System.Windows.Threading.DispatcherTimer eventTarget;
 
-            internal TimerTickSubscriber3(System.Windows.Threading.DispatcherTimer eventTarget)
+            internal DeviceLoggingTimerTickSubscriber(System.Windows.Threading.DispatcherTimer eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
@@ -583,12 +579,12 @@ namespace EventBindings
             }
         }
 
-        internal class TimerTickUnsubscriber3 : FSharpFunc<EventHandler, Unit>
+        internal class DeviceLoggingTimerTickUnsubscriber : FSharpFunc<EventHandler, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public System.Windows.Threading.DispatcherTimer eventTarget;
 
-            internal TimerTickUnsubscriber3(System.Windows.Threading.DispatcherTimer eventTarget)
+            internal DeviceLoggingTimerTickUnsubscriber(System.Windows.Threading.DispatcherTimer eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
@@ -603,12 +599,12 @@ namespace EventBindings
         }
 
         [Serializable, CompilationMapping(SourceConstructFlags.Closure), StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-        internal sealed class EventArgsForwarder2
+        internal sealed class TimerTickForwarder
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<object, FSharpFunc<EventArgs, Unit>> callback;
 
-            public EventArgsForwarder2(FSharpFunc<object, FSharpFunc<EventArgs, Unit>> callback)
+            public TimerTickForwarder(FSharpFunc<object, FSharpFunc<EventArgs, Unit>> callback)
             {
                 this.callback = callback;
             }
@@ -636,7 +632,7 @@ namespace EventBindings
             /// </summary>
             public override EventHandler Invoke(FSharpFunc<object, FSharpFunc<EventArgs, Unit>> callback)
             {
-                return new EventHandler(new EventBindings2.EventArgsForwarder2(callback).Invoke);
+                return new EventHandler(new EventBindings2.TimerTickForwarder(callback).Invoke);
             }
         }
 

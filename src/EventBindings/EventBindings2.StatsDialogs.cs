@@ -19,11 +19,11 @@ namespace EventBindings
       }
     }
 
-    internal partial class TotalBucketsTextChangedHolder
+    internal partial class TotalNodesTrackedTextChangedClosure
     {
       public MainWindow @this;
 
-      internal TotalBucketsTextChangedHolder(MainWindow @this)
+      internal TotalNodesTrackedTextChangedClosure(MainWindow @this)
       {
         this.@this = @this;
       }
@@ -81,11 +81,11 @@ namespace EventBindings
     }
 
     [Serializable]
-    internal class MemoryFenceForwarder1 : FSharpFunc<RoutedEventArgs, Unit>
+    internal class MemoryFenceForwarder : FSharpFunc<RoutedEventArgs, Unit>
     {
       public MainWindow @this;
 
-      internal MemoryFenceForwarder1(MainWindow @this)
+      internal MemoryFenceForwarder(MainWindow @this)
       {
         this.@this = @this;
       }
@@ -99,11 +99,11 @@ namespace EventBindings
     }
 
     [Serializable]
-    internal class MallocProfileForwarder1 : FSharpFunc<RoutedEventArgs, Unit>
+    internal class MallocProfileForwarder : FSharpFunc<RoutedEventArgs, Unit>
     {
       public MainWindow @this;
 
-      internal MallocProfileForwarder1(MainWindow @this)
+      internal MallocProfileForwarder(MainWindow @this)
       {
         this.@this = @this;
       }
@@ -117,11 +117,11 @@ namespace EventBindings
     }
 
     [Serializable]
-    internal class HeapNodeDebugForwarder1 : FSharpFunc<RoutedEventArgs, Unit>
+    internal class HeapNodeDebugForwarder : FSharpFunc<RoutedEventArgs, Unit>
     {
       public MainWindow @this;
 
-      internal HeapNodeDebugForwarder1(MainWindow @this)
+      internal HeapNodeDebugForwarder(MainWindow @this)
       {
         this.@this = @this;
       }
@@ -462,11 +462,11 @@ namespace EventBindings
     /// <summary>
     /// Queued on the dialog's dispatcher by a worker whose fetch failed or came back empty.
     /// </summary>
-    internal sealed class PollingStopThunk1
+    internal sealed class PollingStopThunk
     {
       public HeapStatsUserControl @this;
 
-      internal PollingStopThunk1(HeapStatsUserControl @this)
+      internal PollingStopThunk(HeapStatsUserControl @this)
       {
         this.@this = @this;
       }

@@ -79,12 +79,12 @@ namespace EventBindings {
 
     /// <summary>
     /// Attaches a completion handler to the worker captured at construction. It is paired with
-    /// WorkerCompletedUnsubscriber2, which can remove the handler only if it gets the same delegate
+    /// WorkerCompletedUnsubscriber, which can remove the handler only if it gets the same delegate
     /// instance.
     /// </summary>
-    internal class WorkerCompletedSubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.ComponentModel.RunWorkerCompletedEventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class WorkerCompletedSubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.ComponentModel.RunWorkerCompletedEventHandler, global::Microsoft.FSharp.Core.Unit> {
       public global::System.ComponentModel.BackgroundWorker worker;
-      internal WorkerCompletedSubscriber2(global::System.ComponentModel.BackgroundWorker worker) {
+      internal WorkerCompletedSubscriber(global::System.ComponentModel.BackgroundWorker worker) {
         this.worker = worker;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.ComponentModel.RunWorkerCompletedEventHandler eventDelegate) {
@@ -98,9 +98,9 @@ namespace EventBindings {
     /// Detaches a completion handler from the captured worker. Removing a delegate that was never
     /// added does nothing and does not throw.
     /// </summary>
-    internal class WorkerCompletedUnsubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.ComponentModel.RunWorkerCompletedEventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class WorkerCompletedUnsubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.ComponentModel.RunWorkerCompletedEventHandler, global::Microsoft.FSharp.Core.Unit> {
       public global::System.ComponentModel.BackgroundWorker worker;
-      internal WorkerCompletedUnsubscriber2(global::System.ComponentModel.BackgroundWorker worker) {
+      internal WorkerCompletedUnsubscriber(global::System.ComponentModel.BackgroundWorker worker) {
         this.worker = worker;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.ComponentModel.RunWorkerCompletedEventHandler eventDelegate) {
@@ -159,10 +159,10 @@ namespace EventBindings {
     /// Attaches a Tick handler to the captured DispatcherTimer. Tick runs on the timer's dispatcher
     /// thread, so the handler may touch UI objects directly.
     /// </summary>
-    internal class TimerTickSubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class TimerTickSubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventHandler, global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::System.Windows.Threading.DispatcherTimer eventTarget;
-      internal TimerTickSubscriber2(global::System.Windows.Threading.DispatcherTimer eventTarget) {
+      internal TimerTickSubscriber(global::System.Windows.Threading.DispatcherTimer eventTarget) {
         this.eventTarget = eventTarget;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventHandler eventDelegate) {
@@ -175,10 +175,10 @@ namespace EventBindings {
     /// Detaches a Tick handler from the captured timer. Removal needs the same delegate instance
     /// that was attached.
     /// </summary>
-    internal class TimerTickUnsubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class TimerTickUnsubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventHandler, global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::System.Windows.Threading.DispatcherTimer eventTarget;
-      internal TimerTickUnsubscriber2(global::System.Windows.Threading.DispatcherTimer eventTarget) {
+      internal TimerTickUnsubscriber(global::System.Windows.Threading.DispatcherTimer eventTarget) {
         this.eventTarget = eventTarget;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventHandler eventDelegate) {
@@ -279,13 +279,13 @@ namespace EventBindings {
     }
 
     /// <summary>
-    /// Attaches a Click handler to the captured button. It is paired with ButtonClickUnsubscriber2,
+    /// Attaches a Click handler to the captured button. It is paired with HeapDumpClickUnsubscriber,
     /// which can remove it only with the same delegate instance.
     /// </summary>
-    internal class ButtonClickSubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class HeapDumpClickSubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventHandler, global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::System.Windows.Controls.Button eventTarget;
-      internal ButtonClickSubscriber2(global::System.Windows.Controls.Button eventTarget) {
+      internal HeapDumpClickSubscriber(global::System.Windows.Controls.Button eventTarget) {
         this.eventTarget = eventTarget;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventHandler eventDelegate) {
@@ -298,10 +298,10 @@ namespace EventBindings {
     /// Detaches a Click handler from the captured button. Removing an unknown delegate does
     /// nothing.
     /// </summary>
-    internal class ButtonClickUnsubscriber2 : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventHandler, global::Microsoft.FSharp.Core.Unit> {
+    internal class HeapDumpClickUnsubscriber : global::Microsoft.FSharp.Core.FSharpFunc<global::System.Windows.RoutedEventHandler, global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::System.Windows.Controls.Button eventTarget;
-      internal ButtonClickUnsubscriber2(global::System.Windows.Controls.Button eventTarget) {
+      internal HeapDumpClickUnsubscriber(global::System.Windows.Controls.Button eventTarget) {
         this.eventTarget = eventTarget;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventHandler eventDelegate) {

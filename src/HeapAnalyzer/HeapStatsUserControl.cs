@@ -989,14 +989,14 @@ namespace HeapAnalyzer
                     // button's Dispatcher. StopPolling touches buttons and the timer, which belong
                     // to the UI thread. Several of these stop requests may queue up, and every one
                     // after the first finds _isPolling false and does nothing.
-                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
                 }
             }
             catch (global::System.Exception ex)
             {
                 Log.Debug.Invoke(ex.Message + " while in updateHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
             }
         }
 
@@ -1049,14 +1049,14 @@ namespace HeapAnalyzer
                 {
                     Log.Debug.Invoke("Info:updateSplitHeapStats: SplitHeapStats returned null");
 
-                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
                 }
             }
             catch (global::System.Exception ex)
             {
                 Log.Debug.Invoke(ex.Message + " while in updateSplitHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
             }
         }
 
@@ -1095,14 +1095,14 @@ namespace HeapAnalyzer
                 {
                     Log.Debug.Invoke("Info:updatePageHeapStats: pageHeapStats returned null");
 
-                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                    this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
                 }
             }
             catch (global::System.Exception ex)
             {
                 Log.Debug.Invoke(ex.Message + " while in updatePageHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
             }
         }
 
@@ -1118,7 +1118,7 @@ namespace HeapAnalyzer
             {
                 Log.Debug.Invoke(ex.Message + " while in updateHeapStats");
 
-                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk1(this).Invoke), new object[0]);
+                this.btnHeapStatStart.Dispatcher.BeginInvoke(new System.Action(new EventBindings.EventBindings2.PollingStopThunk(this).Invoke), new object[0]);
             }
         }
     }

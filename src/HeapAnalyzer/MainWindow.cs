@@ -296,8 +296,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickSubscriber2(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickUnsubscriber2(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapDumpClickSubscriber(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapDumpClickUnsubscriber(button),
                             new EventBindings2.RoutedEventAdapterFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapDumpRoutedHandler(this));
             ListView listView = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList;
@@ -332,25 +332,25 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAdder(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickRemover(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SearchCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).compareDumpsButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CompareCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportCall(this));
             comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets;
             CommonExtensions
@@ -392,36 +392,36 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.NegDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnPosDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.PosDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnZeroDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ZeroDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ResetDiffForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapStatButton;
@@ -429,9 +429,9 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).pageHeapStatButton;
@@ -439,9 +439,9 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapPageStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).moduleHeapStatButton;
@@ -449,26 +449,26 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapModuleStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketizerButton;
             CommonExtensions.AddToObservable<RoutedEventArgs>(
                 RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                    new EventBindings2.RoutedEventHandlerFactory2()),
+                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                    new EventBindings2.RoutedEventHandlerFactory()),
                 (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.BucketizerClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAttacher3(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickDetacher3(button),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.LogOnDeviceClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importLogButton;
             CommonExtensions
@@ -536,7 +536,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
@@ -546,8 +546,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
@@ -555,8 +555,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
@@ -565,8 +565,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
@@ -574,8 +574,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
@@ -584,8 +584,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
@@ -593,8 +593,8 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder1(this));
+                            new EventBindings2.RoutedEventHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
@@ -603,7 +603,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
@@ -612,7 +612,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
@@ -622,7 +622,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
             CommonExtensions
@@ -631,7 +631,7 @@ namespace HeapAnalyzer {
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.RoutedEventHandlerFactory2()),
+                            new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
 
 
@@ -673,7 +673,7 @@ namespace HeapAnalyzer {
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
                             (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
                             new EventBindings2.TextChangedHandlerBuilder()),
-                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalBucketsTextChangedHolder(this));
+                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalNodesTrackedTextChangedClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox;
             CommonExtensions
@@ -704,7 +704,7 @@ namespace HeapAnalyzer {
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
                             new EventBindings2.TextCompositionHandlerBuilder()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputHandler2(this));
+                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.DelayedFreeCountPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
             CommonExtensions
@@ -714,7 +714,7 @@ namespace HeapAnalyzer {
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputBinder(textBox),
                             (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnbinder(textBox),
                             new EventBindings2.TextCompositionHandlerMaker()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputRelay2(this));
+                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.MemoryFenceSizePreviewInputClosure(this));
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
@@ -741,8 +741,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<EventArgs>(
                     RuntimeHelpers
                         .CreateEvent<EventHandler, EventArgs>(
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.TimerTickSubscriber3(timer),
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.TimerTickUnsubscriber3(timer),
+                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DeviceLoggingTimerTickSubscriber(timer),
+                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DeviceLoggingTimerTickUnsubscriber(timer),
                             new EventBindings2.EventArgsHandlerFactory()),
                     (FSharpFunc<EventArgs, Unit>) new EventBindings2.DeviceLoggingTimeOutClosure(this));
 
@@ -1158,14 +1158,14 @@ namespace HeapAnalyzer {
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkSubscriber(backgroundWorker),
                                     (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkUnsubscriber(backgroundWorker),
-                                    new EventBindings2.DoWorkHandlerFactory2()),
+                                    new EventBindings2.DoWorkHandlerFactory()),
                             (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.NewDumpWorkItem(this, target));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
                             RuntimeHelpers.CreateEvent<System.ComponentModel.RunWorkerCompletedEventHandler, System.ComponentModel.RunWorkerCompletedEventArgs>(
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedSubscriber(backgroundWorker),
                                 (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedUnsubscriber(backgroundWorker),
-                                new EventBindings2.RunWorkerCompletedHandlerFactory2()),
+                                new EventBindings2.RunWorkerCompletedHandlerFactory()),
                             (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.DumpCompletedDispatcher(this));
                     // The target name travels as the worker argument, and NewDumpWorkItem also
                     // holds it.
@@ -1985,16 +1985,16 @@ namespace HeapAnalyzer {
                         .AddToObservable<System.ComponentModel.DoWorkEventArgs>(
                             RuntimeHelpers
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkSubscriberAlt(backgroundWorker),
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkUnsubscriberAlt(backgroundWorker),
-                                    new EventBindings2.DoWorkHandlerFactoryAlt()),
+                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.ImportDoWorkSubscriber(backgroundWorker),
+                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.ImportDoWorkUnsubscriber(backgroundWorker),
+                                    new EventBindings2.ImportDoWorkHandlerFactory()),
                             (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.ImportCrashDumpWorkItem(this, filename));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
                             RuntimeHelpers.CreateEvent<System.ComponentModel.RunWorkerCompletedEventHandler, System.ComponentModel.RunWorkerCompletedEventArgs
                             >(
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedSubscriberAlt(backgroundWorker),
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedUnsubscriberAlt(backgroundWorker),
+                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.ImportCompletedSubscriber(backgroundWorker),
+                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.ImportCompletedUnsubscriber(backgroundWorker),
                                 new EventBindings2.CompletedHandlerFactory()),
                             (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.ImportCompletionScheduler(this));
                     // The file name is the worker argument, and the import runs off the UI thread.

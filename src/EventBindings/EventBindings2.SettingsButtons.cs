@@ -36,8 +36,8 @@ namespace EventBindings
             }
         }
         /// <summary>
-        /// The undo of SharedButtonClickAttacher for the same button. It must get the delegate instance
-        /// that was attached.
+        /// The undo of SharedButtonClickAttacher for the same button. It must get the delegate
+        /// instance that was attached.
         /// </summary>
         internal class SharedButtonClickDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
@@ -112,74 +112,6 @@ namespace EventBindings
                 return null;
             }
         }
-        internal class LogOnDeviceClickAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
-        {
-            public System.Windows.Controls.Button eventTarget;
-            internal LogOnDeviceClickAttacher(System.Windows.Controls.Button eventTarget)
-            {
-                this.eventTarget = eventTarget;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
-            {
-                eventTarget.Click += eventDelegate;
-                return null;
-            }
-        }
-        internal class LogOnDeviceClickDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
-        {
-            public System.Windows.Controls.Button eventTarget;
-            internal LogOnDeviceClickDetacher(System.Windows.Controls.Button eventTarget)
-            {
-                this.eventTarget = eventTarget;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
-            {
-                // Same rule: only the exact delegate instance that was attached is removed.
-                eventTarget.Click -= eventDelegate;
-                return null;
-            }
-        }
-        /// <summary>
-        /// Same wrapping role as RoutedEventCallback, kept separate for the log-on-device button.
-        /// </summary>
-        [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class LogOnDeviceCallback
-        {
-            public FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback;
-            public LogOnDeviceCallback(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
-            {
-                this.callback = callback;
-            }
-            internal void Invoke(object sender, System.Windows.RoutedEventArgs e)
-            {
-                FSharpFunc<object, System.Windows.RoutedEventArgs>.InvokeFast<Unit>(callback, sender, e);
-            }
-        }
-        [Serializable]
-        internal class LogOnDeviceHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
-        {
-            internal LogOnDeviceHandlerFactory()
-            {
-            }
-            public override System.Windows.RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
-            {
-                return new System.Windows.RoutedEventHandler(new EventBindings2.LogOnDeviceCallback(callback).Invoke);
-            }
-        }
-        [Serializable]
-        internal class ImportLogClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
-        {
-            public HeapAnalyzer.MainWindow @this;
-            internal ImportLogClickHandler(HeapAnalyzer.MainWindow @this)
-            {
-                this.@this = @this;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg55)
-            {
-                this.@this.ImportLog_ButtonClicked<System.Windows.RoutedEventArgs>(_arg55);
-                return null;
-            }
-        }
         internal class ImportLogClickAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
             public System.Windows.Controls.Button eventTarget;
@@ -208,7 +140,7 @@ namespace EventBindings
             }
         }
         /// <summary>
-        /// Same wrapping role, for the import-log button.
+        /// Same wrapping role as RoutedEventCallback, kept separate for the import-log button.
         /// </summary>
         [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class ImportLogCallback
@@ -235,16 +167,16 @@ namespace EventBindings
             }
         }
         [Serializable]
-        internal class SetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
+        internal class ImportLogClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
-            internal SetConfigClickHandler(HeapAnalyzer.MainWindow @this)
+            internal ImportLogClickHandler(HeapAnalyzer.MainWindow @this)
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg57)
+            public override Unit Invoke(System.Windows.RoutedEventArgs _arg55)
             {
-                this.@this.SetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg57);
+                this.@this.ImportLog_ButtonClicked<System.Windows.RoutedEventArgs>(_arg55);
                 return null;
             }
         }
@@ -303,54 +235,48 @@ namespace EventBindings
             }
         }
         [Serializable]
-        internal class GetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
+        internal class SetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
-            internal GetConfigClickHandler(HeapAnalyzer.MainWindow @this)
+            internal SetConfigClickHandler(HeapAnalyzer.MainWindow @this)
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg56)
+            public override Unit Invoke(System.Windows.RoutedEventArgs _arg57)
             {
-                // Args are passed through unchanged; the generic argument only fixes the
-                // event-args type at the call site.
-                this.@this.GetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg56);
+                this.@this.SetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg57);
                 return null;
             }
         }
-        internal class GetConfigCheckedAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        internal class GetConfigClickAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
-            public System.Windows.Controls.CheckBox eventTarget;
-            internal GetConfigCheckedAttacher(System.Windows.Controls.CheckBox eventTarget)
+            public System.Windows.Controls.Button eventTarget;
+            internal GetConfigClickAttacher(System.Windows.Controls.Button eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
             public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
             {
-                // The target here is a CheckBox and its Checked event, not a Button Click, so this
-                // fires only on the change to checked, not on unchecking.
-                eventTarget.Checked += eventDelegate;
+                eventTarget.Click += eventDelegate;
                 return null;
             }
         }
-        internal class GetConfigCheckedDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        internal class GetConfigClickDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
         {
-            public System.Windows.Controls.CheckBox eventTarget;
-            internal GetConfigCheckedDetacher(System.Windows.Controls.CheckBox eventTarget)
+            public System.Windows.Controls.Button eventTarget;
+            internal GetConfigClickDetacher(System.Windows.Controls.Button eventTarget)
             {
                 this.eventTarget = eventTarget;
             }
             public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
             {
-                // Needs the same delegate instance that GetConfigCheckedAttacher added, or nothing
-                // is removed.
-                eventTarget.Checked -= eventDelegate;
+                // Same rule: only the exact delegate instance that was attached is removed.
+                eventTarget.Click -= eventDelegate;
                 return null;
             }
         }
         /// <summary>
-        /// Same wrapping role, used for the check box whose Checked event GetConfigCheckedAttacher
-        /// subscribes to.
+        /// Same wrapping role, for the get-config button.
         /// </summary>
         [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class GetConfigCallback
@@ -377,92 +303,18 @@ namespace EventBindings
             }
         }
         [Serializable]
-        internal class DelayFreeCheckBoxClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
+        internal class GetConfigClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
             public HeapAnalyzer.MainWindow @this;
-            internal DelayFreeCheckBoxClickHandler(HeapAnalyzer.MainWindow @this)
+            internal GetConfigClickHandler(HeapAnalyzer.MainWindow @this)
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
+            public override Unit Invoke(System.Windows.RoutedEventArgs _arg56)
             {
-                // Hooked to the Unchecked event through DelayFreeUncheckedAttacher. It shares its
-                // target method with DelayFreeCheckBoxRepeatHandler.
-                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
-                return null;
-            }
-        }
-        internal class DelayFreeUncheckedAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
-        {
-            public System.Windows.Controls.CheckBox eventTarget;
-            internal DelayFreeUncheckedAttacher(System.Windows.Controls.CheckBox eventTarget)
-            {
-                this.eventTarget = eventTarget;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
-            {
-                // Unchecked fires on every change to unchecked, including ones made by code, not
-                // only user clicks.
-                eventTarget.Unchecked += eventDelegate;
-                return null;
-            }
-        }
-        internal class DelayFreeUncheckedDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
-        {
-            public System.Windows.Controls.CheckBox eventTarget;
-            internal DelayFreeUncheckedDetacher(System.Windows.Controls.CheckBox eventTarget)
-            {
-                this.eventTarget = eventTarget;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
-            {
-                // Detaches only from Unchecked; the Checked subscription must be removed
-                // separately.
-                eventTarget.Unchecked -= eventDelegate;
-                return null;
-            }
-        }
-        /// <summary>
-        /// Same wrapping role; one instance per delegate made by DelayFreeHandlerFactory.
-        /// </summary>
-        [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class DelayFreeCallback
-        {
-            public FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback;
-            public DelayFreeCallback(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
-            {
-                this.callback = callback;
-            }
-            internal void Invoke(object sender, System.Windows.RoutedEventArgs e)
-            {
-                FSharpFunc<object, System.Windows.RoutedEventArgs>.InvokeFast<Unit>(callback, sender, e);
-            }
-        }
-        [Serializable]
-        internal class DelayFreeHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
-        {
-            internal DelayFreeHandlerFactory()
-            {
-            }
-            public override System.Windows.RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
-            {
-                return new System.Windows.RoutedEventHandler(new EventBindings2.DelayFreeCallback(callback).Invoke);
-            }
-        }
-        [Serializable]
-        internal class DelayFreeCheckBoxRepeatHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
-        {
-            public HeapAnalyzer.MainWindow @this;
-            internal DelayFreeCheckBoxRepeatHandler(HeapAnalyzer.MainWindow @this)
-            {
-                this.@this = @this;
-            }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
-            {
-                // This routes to the same window method as the Unchecked handler, so checking and
-                // unchecking the box both run DelayFreeCheckBox_Clicked. That method must read the
-                // box's current state itself rather than assume which way it changed.
-                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
+                // Args are passed through unchanged; the generic argument only fixes the
+                // event-args type at the call site.
+                this.@this.GetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg56);
                 return null;
             }
         }
@@ -475,9 +327,8 @@ namespace EventBindings
             }
             public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
             {
-                // Checked fires when the box becomes checked, whether by the user or by code
-                // setting IsChecked. Setting the box from loaded settings will also run the
-                // handler.
+                // The target here is a CheckBox and its Checked event, not a Button Click, so this
+                // fires only on the change to checked, not on unchecking.
                 eventTarget.Checked += eventDelegate;
                 return null;
             }
@@ -486,6 +337,155 @@ namespace EventBindings
         {
             public System.Windows.Controls.CheckBox eventTarget;
             internal DelayFreeCheckedDetacher(System.Windows.Controls.CheckBox eventTarget)
+            {
+                this.eventTarget = eventTarget;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
+            {
+                // Needs the same delegate instance that DelayFreeCheckedAttacher added, or nothing
+                // is removed.
+                eventTarget.Checked -= eventDelegate;
+                return null;
+            }
+        }
+        /// <summary>
+        /// Same wrapping role, used for the check box whose Checked event DelayFreeCheckedAttacher
+        /// subscribes to.
+        /// </summary>
+        [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class DelayFreeCheckedCallback
+        {
+            public FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback;
+            public DelayFreeCheckedCallback(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
+            {
+                this.callback = callback;
+            }
+            internal void Invoke(object sender, System.Windows.RoutedEventArgs e)
+            {
+                FSharpFunc<object, System.Windows.RoutedEventArgs>.InvokeFast<Unit>(callback, sender, e);
+            }
+        }
+        [Serializable]
+        internal class DelayFreeCheckedHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
+        {
+            internal DelayFreeCheckedHandlerFactory()
+            {
+            }
+            public override System.Windows.RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
+            {
+                return new System.Windows.RoutedEventHandler(new EventBindings2.DelayFreeCheckedCallback(callback).Invoke);
+            }
+        }
+        [Serializable]
+        internal class DelayFreeCheckBoxClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
+        {
+            public HeapAnalyzer.MainWindow @this;
+            internal DelayFreeCheckBoxClickHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
+            {
+                // Hooked to the Checked event through DelayFreeCheckedAttacher. It shares its
+                // target method with DelayFreeCheckBoxUncheckedHandler.
+                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
+                return null;
+            }
+        }
+        internal class CheckBoxUncheckedAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        {
+            public System.Windows.Controls.CheckBox eventTarget;
+            internal CheckBoxUncheckedAttacher(System.Windows.Controls.CheckBox eventTarget)
+            {
+                this.eventTarget = eventTarget;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
+            {
+                // Unchecked fires on every change to unchecked, including ones made by code, not
+                // only user clicks.
+                eventTarget.Unchecked += eventDelegate;
+                return null;
+            }
+        }
+        internal class CheckBoxUncheckedDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        {
+            public System.Windows.Controls.CheckBox eventTarget;
+            internal CheckBoxUncheckedDetacher(System.Windows.Controls.CheckBox eventTarget)
+            {
+                this.eventTarget = eventTarget;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
+            {
+                // Detaches only from Unchecked; the Checked subscription must be removed
+                // separately.
+                eventTarget.Unchecked -= eventDelegate;
+                return null;
+            }
+        }
+        /// <summary>
+        /// Same wrapping role; one instance per delegate made by DelayFreeUncheckedHandlerFactory.
+        /// </summary>
+        [Serializable, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto), System.Runtime.CompilerServices.SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class DelayFreeUncheckedCallback
+        {
+            public FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback;
+            public DelayFreeUncheckedCallback(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
+            {
+                this.callback = callback;
+            }
+            internal void Invoke(object sender, System.Windows.RoutedEventArgs e)
+            {
+                FSharpFunc<object, System.Windows.RoutedEventArgs>.InvokeFast<Unit>(callback, sender, e);
+            }
+        }
+        [Serializable]
+        internal class DelayFreeUncheckedHandlerFactory : FSharpFunc<FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>>, System.Windows.RoutedEventHandler>
+        {
+            internal DelayFreeUncheckedHandlerFactory()
+            {
+            }
+            public override System.Windows.RoutedEventHandler Invoke(FSharpFunc<object, FSharpFunc<System.Windows.RoutedEventArgs, Unit>> callback)
+            {
+                return new System.Windows.RoutedEventHandler(new EventBindings2.DelayFreeUncheckedCallback(callback).Invoke);
+            }
+        }
+        [Serializable]
+        internal class DelayFreeCheckBoxUncheckedHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
+        {
+            public HeapAnalyzer.MainWindow @this;
+            internal DelayFreeCheckBoxUncheckedHandler(HeapAnalyzer.MainWindow @this)
+            {
+                this.@this = @this;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
+            {
+                // This routes to the same window method as the Checked handler, so checking and
+                // unchecking the box both run DelayFreeCheckBox_Clicked. That method must read the
+                // box's current state itself rather than assume which way it changed.
+                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
+                return null;
+            }
+        }
+        internal class CheckBoxCheckedAttacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        {
+            public System.Windows.Controls.CheckBox eventTarget;
+            internal CheckBoxCheckedAttacher(System.Windows.Controls.CheckBox eventTarget)
+            {
+                this.eventTarget = eventTarget;
+            }
+            public override Unit Invoke(System.Windows.RoutedEventHandler eventDelegate)
+            {
+                // Checked fires when the box becomes checked, whether by the user or by code
+                // setting IsChecked. Setting the box from loaded settings will also run the
+                // handler.
+                eventTarget.Checked += eventDelegate;
+                return null;
+            }
+        }
+        internal class CheckBoxCheckedDetacher : FSharpFunc<System.Windows.RoutedEventHandler, Unit>
+        {
+            public System.Windows.Controls.CheckBox eventTarget;
+            internal CheckBoxCheckedDetacher(System.Windows.Controls.CheckBox eventTarget)
             {
                 this.eventTarget = eventTarget;
             }

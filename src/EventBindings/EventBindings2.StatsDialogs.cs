@@ -400,7 +400,7 @@ namespace EventBindings
       public override Unit Invoke(RunWorkerCompletedEventArgs e)
       {
         // The grid is rebound on the UI thread, through the grid's dispatcher.
-        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdatHeapGrid(HeapStatsType.PAGE)), new object[0]);
+        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdateHeapGrid(HeapStatsType.PAGE)), new object[0]);
         return null;
       }
     }
@@ -418,7 +418,7 @@ namespace EventBindings
       public override Unit Invoke(RunWorkerCompletedEventArgs e)
       {
         // The grid is rebound on the UI thread, through the grid's dispatcher.
-        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdatHeapGrid(HeapStatsType.MODULE)), new object[0]);
+        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdateHeapGrid(HeapStatsType.MODULE)), new object[0]);
         return null;
       }
     }
@@ -436,7 +436,7 @@ namespace EventBindings
       public override Unit Invoke(RunWorkerCompletedEventArgs e)
       {
         // The grid is rebound on the UI thread, through the grid's dispatcher.
-        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdatHeapGrid(HeapStatsType.SPLIT)), new object[0]);
+        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdateHeapGrid(HeapStatsType.SPLIT)), new object[0]);
         return null;
       }
     }
@@ -454,7 +454,7 @@ namespace EventBindings
       public override Unit Invoke(RunWorkerCompletedEventArgs e)
       {
         // The grid is rebound on the UI thread, through the grid's dispatcher.
-        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdatHeapGrid(HeapStatsType.TOTAL)), new object[0]);
+        this.@this.dGridHeapStat.Dispatcher.BeginInvoke(new Action(() => this.@this.UpdateHeapGrid(HeapStatsType.TOTAL)), new object[0]);
         return null;
       }
     }

@@ -195,7 +195,7 @@ namespace HeapAnalyzer
         /// entry. MODULE binds only the latest run's per-class collection. Any other value leaves
         /// the grid unchanged.
         /// </summary>
-        public void UpdatHeapGrid(HeapStatsType heapType)
+        public void UpdateHeapGrid(HeapStatsType heapType)
         {
             HeapStatsType expected = HeapStatsType.PAGE;
 

@@ -475,20 +475,11 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.LogOnDeviceClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.LogOnDeviceClickDetacher(button),
-                            new EventBindings2.LogOnDeviceHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportLogClickHandler(this));
-            button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).SetConfigButton;
-            CommonExtensions
-                .AddToObservable<RoutedEventArgs>(
-                    RuntimeHelpers
-                        .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickAttacher(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickDetacher(button),
                             new EventBindings2.ImportLogHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SetConfigClickHandler(this));
-            button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).GetConfigButton;
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportLogClickHandler(this));
+            button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).SetConfigButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
@@ -496,6 +487,15 @@ namespace HeapAnalyzer {
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickAttacher(button),
                             (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickDetacher(button),
                             new EventBindings2.SetConfigHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SetConfigClickHandler(this));
+            button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).GetConfigButton;
+            CommonExtensions
+                .AddToObservable<RoutedEventArgs>(
+                    RuntimeHelpers
+                        .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigClickAttacher(button),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigClickDetacher(button),
+                            new EventBindings2.GetConfigHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.GetConfigClickHandler(this));
 
             // This checkbox is bound twice, once in each of the two blocks. The _Clicked handlers
@@ -506,27 +506,27 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigCheckedDetacher(checkBox),
-                            new EventBindings2.GetConfigHandlerFactory()),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.DelayFreeCheckedHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DelayedFreeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
-                            new EventBindings2.DelayFreeHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxRepeatHandler(this));
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.DelayFreeUncheckedHandlerFactory()),
+                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxUncheckedHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.DebugBreakHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
@@ -544,8 +544,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
@@ -553,8 +553,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
 
@@ -563,8 +563,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
@@ -572,8 +572,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
 
@@ -582,8 +582,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
@@ -591,8 +591,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
 
@@ -601,8 +601,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
@@ -610,8 +610,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
 
@@ -620,8 +620,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
@@ -629,8 +629,8 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeUncheckedDetacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
                     (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
 
@@ -2314,11 +2314,11 @@ namespace HeapAnalyzer {
                 // dialogs are shown only when the log held their data, and closed otherwise.
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DisplayHeapStatsDialog<Unit>(null);
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DisplayModuleStatsDialog<Unit>(null);
-                moduleHeapDialog.UpdatHeapGrid(HeapStatsType.MODULE);
+                moduleHeapDialog.UpdateHeapGrid(HeapStatsType.MODULE);
                 if (statsTypeList.Contains(HeapStatsType.PAGE))
                 {
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DisplayPageHeapStatsDialog<Unit>(null);
-                    pageHeapDialog.UpdatHeapGrid(HeapStatsType.PAGE);
+                    pageHeapDialog.UpdateHeapGrid(HeapStatsType.PAGE);
                 }
                 else
                     pageHeapDialog.CloseWindow(false);
@@ -2327,11 +2327,11 @@ namespace HeapAnalyzer {
                 // totals otherwise.
                 if (statsTypeList.Contains(HeapStatsType.SPLIT))
                 {
-                    heapDialog.UpdatHeapGrid(HeapStatsType.SPLIT);
+                    heapDialog.UpdateHeapGrid(HeapStatsType.SPLIT);
                 }
                 else
                 {
-                    heapDialog.UpdatHeapGrid(HeapStatsType.TOTAL);
+                    heapDialog.UpdateHeapGrid(HeapStatsType.TOTAL);
                 }
 
                 if (statsTypeList.Contains(HeapStatsType.MODULE))

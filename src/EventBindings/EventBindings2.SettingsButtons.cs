@@ -6,11 +6,11 @@ namespace EventBindings
     {
         internal partial class BucketizerClickHandler : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
         {
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg52)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
                 // Only the event args are passed on; the sender is dropped before the window's
                 // handler is reached.
-                this.@this.bucketizer_ButtonClicked<System.Windows.RoutedEventArgs>(_arg52);
+                this.@this.bucketizer_ButtonClicked<System.Windows.RoutedEventArgs>(e);
                 // In F#, the unit value is represented as null, so null is the normal "no result"
                 // return here, not a failure.
                 return null;
@@ -106,9 +106,9 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg54)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
-                this.@this.logOnDevice_ButtonClicked<System.Windows.RoutedEventArgs>(_arg54);
+                this.@this.logOnDevice_ButtonClicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -174,9 +174,9 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg55)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
-                this.@this.ImportLog_ButtonClicked<System.Windows.RoutedEventArgs>(_arg55);
+                this.@this.ImportLog_ButtonClicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -242,9 +242,9 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg57)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
-                this.@this.SetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg57);
+                this.@this.SetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -310,11 +310,11 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg56)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
                 // Args are passed through unchanged; the generic argument only fixes the
                 // event-args type at the call site.
-                this.@this.GetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(_arg56);
+                this.@this.GetConfig_ButtonClicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -384,11 +384,11 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
                 // Hooked to the Checked event through DelayFreeCheckedAttacher. It shares its
                 // target method with DelayFreeCheckBoxUncheckedHandler.
-                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
+                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -457,12 +457,12 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg58)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
                 // This routes to the same window method as the Checked handler, so checking and
                 // unchecking the box both run DelayFreeCheckBox_Clicked. That method must read the
                 // box's current state itself rather than assume which way it changed.
-                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg58);
+                this.@this.DelayFreeCheckBox_Clicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -535,9 +535,9 @@ namespace EventBindings
             {
                 this.@this = @this;
             }
-            public override Unit Invoke(System.Windows.RoutedEventArgs _arg59)
+            public override Unit Invoke(System.Windows.RoutedEventArgs e)
             {
-                this.@this.DebugBreakCheckBox_Clicked<System.Windows.RoutedEventArgs>(_arg59);
+                this.@this.DebugBreakCheckBox_Clicked<System.Windows.RoutedEventArgs>(e);
                 return null;
             }
         }

@@ -13,10 +13,10 @@ namespace EventBindings
 
         internal partial class TotalNodesTrackedTextChangedClosure : FSharpFunc<TextChangedEventArgs, Unit>
         {
-            public override Unit Invoke(TextChangedEventArgs _arg66)
+            public override Unit Invoke(TextChangedEventArgs e)
             {
                 // Only the args go through; the sender is not available to the handler.
-                this.@this.TotalNodesTrackedTextBox_TextChanged<TextChangedEventArgs>(_arg66);
+                this.@this.TotalNodesTrackedTextBox_TextChanged<TextChangedEventArgs>(e);
                 return null;
             }
         }
@@ -194,11 +194,11 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(TextChangedEventArgs _arg67)
+            public override Unit Invoke(TextChangedEventArgs e)
             {
                 // This passes the TextChanged args on unchanged to the window's handler for the
                 // class ID box.
-                this.@this.TotalClassIDsTrackedTextBox_TextChanged<TextChangedEventArgs>(_arg67);
+                this.@this.TotalClassIDsTrackedTextBox_TextChanged<TextChangedEventArgs>(e);
                 return null;
             }
         }
@@ -459,9 +459,9 @@ namespace EventBindings
             /// Only the event args reach the window method; the sender is dropped by the forwarder.
             /// The method must not depend on which box raised the change.
             /// </summary>
-            public override Unit Invoke(TextChangedEventArgs _arg68)
+            public override Unit Invoke(TextChangedEventArgs e)
             {
-                this.@this.MemoryFenceSizeTextBox_TextChanged<TextChangedEventArgs>(_arg68);
+                this.@this.MemoryFenceSizeTextBox_TextChanged<TextChangedEventArgs>(e);
                 return null;
             }
         }
@@ -650,9 +650,9 @@ namespace EventBindings
             /// The argument is passed on unchanged. The sender the timer supplies is dropped before
             /// this point, so the timeout handler never sees which timer fired.
             /// </summary>
-            public override Unit Invoke(EventArgs _arg53)
+            public override Unit Invoke(EventArgs e)
             {
-                this.@this.OnDeviceLoggingTimeOut<EventArgs>(_arg53);
+                this.@this.OnDeviceLoggingTimeOut<EventArgs>(e);
                 return null;
             }
         }

@@ -85,9 +85,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(SelectionChangedEventArgs _arg30)
+            public override Unit Invoke(SelectionChangedEventArgs e)
             {
-                this.@this.tabCtrlClkEvtHdlr<SelectionChangedEventArgs>(_arg30);
+                this.@this.tabCtrlClkEvtHdlr<SelectionChangedEventArgs>(e);
                 return null;
             }
         }
@@ -166,9 +166,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(SelectionChangedEventArgs _arg29)
+            public override Unit Invoke(SelectionChangedEventArgs e)
             {
-                this.@this.cboCtrlClkEvtHdlr<SelectionChangedEventArgs>(_arg29);
+                this.@this.cboCtrlClkEvtHdlr<SelectionChangedEventArgs>(e);
                 return null;
             }
         }
@@ -243,9 +243,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(EventArgs _arg45)
+            public override Unit Invoke(EventArgs e)
             {
-                this.@this.windowCloseEvtHdlr<EventArgs>(_arg45);
+                this.@this.windowCloseEvtHdlr<EventArgs>(e);
                 return null;
             }
         }
@@ -320,9 +320,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(RoutedEventArgs _arg34)
+            public override Unit Invoke(RoutedEventArgs e)
             {
-                this.@this.negDiffHdlr<RoutedEventArgs>(_arg34);
+                this.@this.negDiffHdlr<RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -397,9 +397,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(RoutedEventArgs _arg33)
+            public override Unit Invoke(RoutedEventArgs e)
             {
-                this.@this.posDiffHdlr<RoutedEventArgs>(_arg33);
+                this.@this.posDiffHdlr<RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -474,9 +474,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(RoutedEventArgs _arg35)
+            public override Unit Invoke(RoutedEventArgs e)
             {
-                this.@this.zeroDiffHdlr<RoutedEventArgs>(_arg35);
+                this.@this.zeroDiffHdlr<RoutedEventArgs>(e);
                 return null;
             }
         }
@@ -551,9 +551,9 @@ namespace EventBindings
                 this.@this = @this;
             }
 
-            public override Unit Invoke(RoutedEventArgs _arg36)
+            public override Unit Invoke(RoutedEventArgs e)
             {
-                this.@this.resetDiffHdlr<RoutedEventArgs>(_arg36);
+                this.@this.resetDiffHdlr<RoutedEventArgs>(e);
                 return null;
             }
         }

@@ -44,11 +44,11 @@ namespace EventBindings {
       /// position.
       /// </summary>
       internal void Invoke() {
-        ((global::System.Windows.Controls.ItemsControl)(this.@this.dGridBucketStats)).ItemsSource = (global::System.Collections.IEnumerable)null;
+        this.@this.dGridBucketStats.ItemsSource = null;
         // The list is read once here, so the rebind, the count and the scroll target all use the
         // same list instance.
         global::System.Collections.Generic.List<global::HeapAnalyzer.BucketsInfo.BucketsInfoEntry> bucketsInfoCollection = this.@this.bucketsInfoObj.bucketsInfoCollection;
-        ((global::System.Windows.Controls.ItemsControl)(this.@this.dGridBucketStats)).ItemsSource = (global::System.Collections.IEnumerable)((object)(bucketsInfoCollection));
+        this.@this.dGridBucketStats.ItemsSource = bucketsInfoCollection;
         // The count is taken after binding. If entries were added to the list between binding and
         // this read, the last one may not appear in the grid yet.
         int num = bucketsInfoCollection.Count;
@@ -56,7 +56,7 @@ namespace EventBindings {
         // would throw ArgumentOutOfRangeException.
         if (num > 0) {
           // Scrolls to the last entry, so the newest bucket row stays visible after each refresh.
-          this.@this.dGridBucketStats.ScrollIntoView(((object)(bucketsInfoCollection[(num - 1)])));
+          this.@this.dGridBucketStats.ScrollIntoView(bucketsInfoCollection[num - 1]);
           return;
         }
       }
@@ -71,7 +71,7 @@ namespace EventBindings {
         // dispatcher that owns the start button, which is taken to be the same dispatcher as the
         // grid. BeginInvoke returns at once, and the grid updates later on that thread. The
         // returned operation is not used, so nothing waits for the refresh or sees its errors.
-        global::System.Windows.Threading.DispatcherOperation patternInput = ((global::System.Windows.Threading.DispatcherObject)(this.@this.btnHeapStatStart)).Dispatcher.BeginInvoke(((global::System.Delegate)(new global::System.Action(new global::EventBindings.EventBindings2.BucketStatsRefresher(this.@this).Invoke))), new object[]{});
+        this.@this.btnHeapStatStart.Dispatcher.BeginInvoke(new global::System.Action(new global::EventBindings.EventBindings2.BucketStatsRefresher(this.@this).Invoke), new object[]{});
         // F# unit is represented as null, so every unit-returning Invoke here returns null.
         return null;
       }
@@ -221,14 +221,14 @@ namespace EventBindings {
     [global::System.Serializable()]
     internal class BucketsInfoStatsInvoker : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventArgs,global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::HeapAnalyzer.BucketizerDialog objectArg;
-      internal BucketsInfoStatsInvoker(global::HeapAnalyzer.BucketizerDialog objectArg) {
-        this.objectArg = objectArg;
+      public global::HeapAnalyzer.BucketizerDialog dialog;
+      internal BucketsInfoStatsInvoker(global::HeapAnalyzer.BucketizerDialog dialog) {
+        this.dialog = dialog;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventArgs arg00) {
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventArgs e) {
         // Each call starts another collection, because nothing here checks whether an earlier one
         // is still running.
-        this.objectArg.AsyncBucketsInfoStats(arg00);
+        this.dialog.AsyncBucketsInfoStats(e);
         return null;
       }
     }
@@ -349,8 +349,8 @@ namespace EventBindings {
       internal HeapDumpRoutedHandler(global::HeapAnalyzer.MainWindow @this) {
         this.@this = @this;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs _arg35) {
-        this.@this.heapDumpHandler<global::System.Windows.RoutedEventArgs>(_arg35);
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs e) {
+        this.@this.heapDumpHandler<global::System.Windows.RoutedEventArgs>(e);
         return null;
       }
     }
@@ -423,8 +423,8 @@ namespace EventBindings {
       internal HeapDumpSelectionHandler(global::HeapAnalyzer.MainWindow @this) {
         this.@this = @this;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs _arg36) {
-        this.@this.heapDumpSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(_arg36);
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs e) {
+        this.@this.heapDumpSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(e);
         return null;
       }
     }
@@ -498,8 +498,8 @@ namespace EventBindings {
       internal TargetSelectionHandler(global::HeapAnalyzer.MainWindow @this) {
         this.@this = @this;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs _arg33) {
-        this.@this.targetSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(_arg33);
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.Controls.SelectionChangedEventArgs e) {
+        this.@this.targetSelectionChangeHandler<global::System.Windows.Controls.SelectionChangedEventArgs>(e);
         return null;
       }
     }
@@ -573,8 +573,8 @@ namespace EventBindings {
       internal ExploreDumpsRoutedHandler(global::HeapAnalyzer.MainWindow @this) {
         this.@this = @this;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs _arg41) {
-        this.@this.exploreDumpsHandler<global::System.Windows.RoutedEventArgs>(_arg41);
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Windows.RoutedEventArgs e) {
+        this.@this.exploreDumpsHandler<global::System.Windows.RoutedEventArgs>(e);
         return null;
       }
     }

@@ -24,21 +24,20 @@ namespace EventBindings {
     /// which can be more than width * 3 when rows are padded.
     /// </summary>
     internal static void WritePixel(int stride, byte[] bits, int x, int y, Color c) {
-      Color color = c;
-      bits[x * 3 + y * stride + 0] = color.R;
-      bits[x * 3 + y * stride + 1] = color.G;
-      bits[x * 3 + y * stride + 2] = color.B;
+      bits[x * 3 + y * stride + 0] = c.R;
+      bits[x * 3 + y * stride + 1] = c.G;
+      bits[x * 3 + y * stride + 2] = c.B;
     }
     internal static int BucketForAddress(HeapDump @this, int numPixels, double bucketSize, int address) {
       // Integer division by the truncated bucket size; a bucketSize below 1 truncates to 0 and
       // throws DivideByZeroException. Example: first node at 0x1000, bucketSize 16.7, address
       // 0x1040 gives (64)/16 = bucket 4.
-      int num = (address - @this.firstNode.addressInt) / (int)bucketSize;
+      int bucket = (address - @this.firstNode.addressInt) / (int)bucketSize;
       // Addresses past the last full bucket are clamped into the final pixel, so the last pixel
       // can cover more bytes than the others. Addresses below the first node give a negative
       // bucket, which is not clamped.
-      if (num < numPixels)
-        return num;
+      if (bucket < numPixels)
+        return bucket;
       else
         return numPixels - 1;
     }
@@ -48,16 +47,12 @@ namespace EventBindings {
     /// </summary>
     internal static Tuple<
     int, int> GetNodeBucketRange(HeapDump @this, int numPixels, double bucketSize, HeapNode hn) {
-      int num = hn.addressInt;
       // The end address is start plus the size parsed from field 6 of the row; a non-numeric field
       // throws here. The end is one past the block, so it may fall in the next bucket.
-      int num1 = hn.addressInt + LanguagePrimitives.ParseInt32(hn.GetField(hn.row, 6));
-      int bucket;
-      int bucket1;
-      bucket = HeapRenderer.BucketForAddress(@this, numPixels, bucketSize, num);
-      bucket1 = HeapRenderer.BucketForAddress(@this, numPixels, bucketSize, num1);
-      return (new Tuple<
-      int, int>(bucket, bucket1));
+      int endAddress = hn.addressInt + LanguagePrimitives.ParseInt32(hn.GetField(hn.row, 6));
+      return new Tuple<int, int>(
+        HeapRenderer.BucketForAddress(@this, numPixels, bucketSize, hn.addressInt),
+        HeapRenderer.BucketForAddress(@this, numPixels, bucketSize, endAddress));
     }
     /// <summary>
     /// Paints a single bucket in the colour HeapDump picks for the node; when several nodes share a
@@ -152,10 +147,10 @@ namespace EventBindings {
       internal TupleToPropertyBySize() {
       }
       public override PropertyBySize Invoke(Tuple<string, int> tupledArg) {
-        string item = tupledArg.Item1;
-        int num = tupledArg.Item2;
+        string contextId = tupledArg.Item1;
+        int count = tupledArg.Item2;
         // A null key turns into an empty property name instead of throwing.
-        return new PropertyBySize((object)item != null ? ((object)item).ToString() : "", num);
+        return new PropertyBySize(contextId ?? "", count);
       }
     }
 
@@ -187,7 +182,7 @@ namespace EventBindings {
         // Every percent is taken against size * count of the one node passed in, not against the
         // sum of all nodes; that node's own entry then gets 100 percent.
         x.SetPercent(this.maxTotalSizedfreeNode.size * (double)this.maxTotalSizedfreeNode.count);
-        return (Unit)null;
+        return null;
       }
     }
 
@@ -201,7 +196,7 @@ namespace EventBindings {
         // Same rule as the free list: percentages are relative to the given allocated node's size
         // * count.
         x.SetPercent(this.maxTotalSizedAllocNode.size * (double)this.maxTotalSizedAllocNode.count);
-        return (Unit)null;
+        return null;
       }
     }
 
@@ -210,12 +205,10 @@ namespace EventBindings {
       internal TupleToGeneralStatsNode() {
       }
       public override GeneralStatsNode Invoke(Tuple<string, double> tupledArg) {
-        GeneralStatsNode structured;
-        string item = tupledArg.Item1;
-        double num = tupledArg.Item2;
+        string name = tupledArg.Item1;
+        double value = tupledArg.Item2;
         // The invariant culture keeps '.' as the decimal separator whatever the machine locale is.
-        structured = new GeneralStatsNode((object)item != null ? ((object)item).ToString() : "", num.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        return structured;
+        return new GeneralStatsNode(name ?? "", value.ToString(System.Globalization.CultureInfo.InvariantCulture));
       }
     }
 
@@ -229,14 +222,12 @@ namespace EventBindings {
       public override Unit Invoke(PropertyBySize hn) {
         // Total bytes for the property come from the nodes whose property equals hn.property;
         // modname is looked up separately by the same value treated as a context id.
-        int num = this.@this.findSizeToPropTable(this.@this.nodesOfProperty(hn.property));
-        hn.totalSize = num;
-        double num1 = this.@this.totalActualSize;
+        hn.totalSize = this.@this.findSizeToPropTable(this.@this.nodesOfProperty(hn.property));
         // Rounds up, so any nonzero size shows at least 1 percent and the percentages can add up
         // to more than 100. A zero totalActualSize gives infinity or NaN rather than throwing.
-        hn.percent = Math.Ceiling((double)hn.totalSize * 100 / num1);
+        hn.percent = Math.Ceiling((double)hn.totalSize * 100 / this.@this.totalActualSize);
         hn.modname = this.@this.getModNameForContextId(hn.property);
-        return (Unit)null;
+        return null;
       }
     }
 
@@ -354,9 +345,9 @@ namespace EventBindings {
       /// that adds the next NodeBySize.
       /// </summary>
       public override FSharpFunc<NodeBySize, Tuple<double, double>> Invoke(Tuple<double, double> tupledArg) {
-        double item = tupledArg.Item1;
-        double num = tupledArg.Item2;
-        return new HeapRenderer.NodeBySizeAccumulator(item, num);
+        double numNodes = tupledArg.Item1;
+        double size = tupledArg.Item2;
+        return new HeapRenderer.NodeBySizeAccumulator(numNodes, size);
       }
     }
 
@@ -376,15 +367,15 @@ namespace EventBindings {
       internal TupleToAggregateStats() {
       }
       public override AggregateStatsOnProperty Invoke(Tuple<string, int> tupledArg) {
-        string item = tupledArg.Item1;
-        int num = tupledArg.Item2;
-        return new AggregateStatsOnProperty((object)item != null ? ((object)item).ToString() : "", num);
+        string propVal = tupledArg.Item1;
+        int count = tupledArg.Item2;
+        return new AggregateStatsOnProperty(propVal ?? "", count);
       }
     }
 
     [Serializable]
-    internal class NodeRowField3Selector : FSharpFunc<HeapNode, string> {
-      internal NodeRowField3Selector() {
+    internal class NodeTagSelector : FSharpFunc<HeapNode, string> {
+      internal NodeTagSelector() {
       }
       public override string Invoke(HeapNode hn) {
         return hn.GetField(hn.row, 3);
@@ -392,10 +383,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeCountByKeyFirst : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
+    internal class NodeCountByTag : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeCountByKeyFirst(FSharpFunc<HeapNode, string> projection) {
+      internal NodeCountByTag(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, int>> Invoke(HeapNode[] source) {
@@ -415,10 +406,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeCountByKeySecond : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
+    internal class NodeCountByContextId : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeCountByKeySecond(FSharpFunc<HeapNode, string> projection) {
+      internal NodeCountByContextId(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, int>> Invoke(HeapNode[] source) {
@@ -436,10 +427,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeCountByKeyThird : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
+    internal class NodeCountByOwner : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, int>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeCountByKeyThird(FSharpFunc<HeapNode, string> projection) {
+      internal NodeCountByOwner(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, int>> Invoke(HeapNode[] source) {
@@ -448,8 +439,8 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeRowField3Key : FSharpFunc<HeapNode, string> {
-      internal NodeRowField3Key() {
+    internal class NodeTagGroupKey : FSharpFunc<HeapNode, string> {
+      internal NodeTagGroupKey() {
       }
       public override string Invoke(HeapNode hn) {
         return hn.GetField(hn.row, 3);
@@ -457,10 +448,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeGroupByKeyFirst : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
+    internal class NodeGroupByTag : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeGroupByKeyFirst(FSharpFunc<HeapNode, string> projection) {
+      internal NodeGroupByTag(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, IEnumerable<HeapNode>>> Invoke(HeapNode[] source) {
@@ -480,10 +471,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeGroupByKeySecond : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
+    internal class NodeGroupByContextId : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeGroupByKeySecond(FSharpFunc<HeapNode, string> projection) {
+      internal NodeGroupByContextId(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, IEnumerable<HeapNode>>> Invoke(HeapNode[] source) {
@@ -501,10 +492,10 @@ namespace EventBindings {
     }
 
     [Serializable]
-    internal class NodeGroupByKeyThird : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
+    internal class NodeGroupByOwner : FSharpFunc<HeapNode[], IEnumerable<Tuple<string, IEnumerable<HeapNode>>>> {
       [global::System.Diagnostics.DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<HeapNode, string> projection;
-      internal NodeGroupByKeyThird(FSharpFunc<HeapNode, string> projection) {
+      internal NodeGroupByOwner(FSharpFunc<HeapNode, string> projection) {
         this.projection = projection;
       }
       public override IEnumerable<Tuple<string, IEnumerable<HeapNode>>> Invoke(HeapNode[] source) {
@@ -522,14 +513,10 @@ namespace EventBindings {
         this.partition = partition;
       }
       public override Unit Invoke(AggregateStatsOnProperty hn) {
-        HeapDump heapDump = this.@this;
-        int num;
-        string item = hn.propVal;
         // The size is taken from the nodes filed under this property in the precomputed partition
         // map, so the map has to be built with the same key that propVal holds.
-        num = heapDump.findSizeToPropTable(this.@this.getNodesFromPartitionByProperty(this.partition, item));
-        hn.totalSize = num;
-        return (Unit)null;
+        hn.totalSize = this.@this.findSizeToPropTable(this.@this.getNodesFromPartitionByProperty(this.partition, hn.propVal));
+        return null;
       }
     }
 

@@ -476,14 +476,14 @@ public partial class HeapDump  {
       f;
 
     if (string.Equals(property, "Tag")) {
-      getProp = new EventBindings.HeapRenderer.NodeRowField3Selector();
-      f = new EventBindings.HeapRenderer.NodeCountByKeyFirst(getProp);
+      getProp = new EventBindings.HeapRenderer.NodeTagSelector();
+      f = new EventBindings.HeapRenderer.NodeCountByTag(getProp);
     } else if (string.Equals(property, "ContextId")) {
       getProp = new EventBindings.HeapRenderer.NodeContextIdKey();
-      f = new EventBindings.HeapRenderer.NodeCountByKeySecond(getProp);
+      f = new EventBindings.HeapRenderer.NodeCountByContextId(getProp);
     } else if (string.Equals(property, "Owner")) {
       getProp = new EventBindings.HeapRenderer.NodeToOwner();
-      f = new EventBindings.HeapRenderer.NodeCountByKeyThird(getProp);
+      f = new EventBindings.HeapRenderer.NodeCountByOwner(getProp);
     } else {
       // Only "Tag", "ContextId" and "Owner" are accepted, compared ordinally and case-sensitively.
       // Any other name throws MatchFailureException.
@@ -512,14 +512,14 @@ public partial class HeapDump  {
       f;
 
     if (string.Equals(property, "Tag")) {
-      getProp = new EventBindings.HeapRenderer.NodeRowField3Key();
-      f = new EventBindings.HeapRenderer.NodeGroupByKeyFirst(getProp);
+      getProp = new EventBindings.HeapRenderer.NodeTagGroupKey();
+      f = new EventBindings.HeapRenderer.NodeGroupByTag(getProp);
     } else if (string.Equals(property, "ContextId")) {
       getProp = new EventBindings.HeapRenderer.NodeContextIdGroupKey();
-      f = new EventBindings.HeapRenderer.NodeGroupByKeySecond(getProp);
+      f = new EventBindings.HeapRenderer.NodeGroupByContextId(getProp);
     } else if (string.Equals(property, "Owner")) {
       getProp = new EventBindings.HeapRenderer.NodeOwnerGroupKey();
-      f = new EventBindings.HeapRenderer.NodeGroupByKeyThird(getProp);
+      f = new EventBindings.HeapRenderer.NodeGroupByOwner(getProp);
     } else {
       // This must accept the same three names as createAggregateStatsOnPropertyNodes, because
       // returnPropertyBasedAggStatsTable calls both with one name.

@@ -8,16 +8,16 @@ namespace HeapAnalyzer {
     /// </summary>
     internal static readonly Logger outputLogger = new Logger(System.Environment.ExpandEnvironmentVariables("%TEMP%\\heapanalyzer_log.txt"));
 
-    private static readonly FSharpFunc<string, Unit> debug = FSharpFunc<string, Unit>.FromConverter((String arg10) =>
-      {outputLogger.WriteLine(arg10); return null;});
+    private static readonly FSharpFunc<string, Unit> debug = FSharpFunc<string, Unit>.FromConverter((String line) =>
+      {outputLogger.WriteLine(line); return null;});
 
     /// <summary>
     /// Setting callBack before Begin lets the logger route output to the registered callback from
     /// the start.
     /// </summary>
-    private static readonly FSharpFunc<FSharpFunc<String, Unit>, Unit> register = FSharpFunc<FSharpFunc<String, Unit>, Unit>.FromConverter((FSharpFunc<String, Unit> arg10) => {
+    private static readonly FSharpFunc<FSharpFunc<String, Unit>, Unit> register = FSharpFunc<FSharpFunc<String, Unit>, Unit>.FromConverter((FSharpFunc<String, Unit> callback) => {
 
-      outputLogger.callBack = arg10;
+      outputLogger.callBack = callback;
       outputLogger.Begin( );
       return null;
     });

@@ -271,7 +271,7 @@ namespace HeapAnalyzer {
         /// </summary>
         [DefaultValue]
         public FSharpOption<HeapDump> heapDumpInstance;
-        internal int initState3;
+        internal int windowInitState;
 
         public MainWindow() : base("MainWindow.xaml")
         {
@@ -283,7 +283,7 @@ namespace HeapAnalyzer {
             pageHeapDialog = new HeapStatsUserControl(HeapStatsType.PAGE);
             moduleHeapDialog = new HeapStatsUserControl(HeapStatsType.MODULE);
             bucketInfoDialog = new BucketizerDialog();
-            this.initState3 = 1;
+            this.windowInitState = 1;
 
             // Registered first, ahead of every step below that logs.
             Log.Register.Invoke((FSharpFunc<string, Unit>)new EventBindings2.LogLineHandler(this));
@@ -780,9 +780,9 @@ namespace HeapAnalyzer {
 
         public void DisplayHeapStatsDialog<T>(T unit)
         {
-            // initState3 is set to 1 in the constructor before any event is wired. Reaching this
-            // earlier makes FailInit throw.
-            if (this.initState3 < 1)
+            // windowInitState is set to 1 in the constructor before any event is wired. Reaching
+            // this earlier makes FailInit throw.
+            if (this.windowInitState < 1)
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             // Show is called only when the dialog is hidden, and Focus brings an open one forward.
             if (heapDialog.heapStatsUserControl.Visibility != Visibility.Visible)
@@ -792,7 +792,7 @@ namespace HeapAnalyzer {
 
         public void DisplayPageHeapStatsDialog<T>(T unit)
         {
-            if (this.initState3 < 1)
+            if (this.windowInitState < 1)
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             // The title is set on every call, because the same dialog may have been shown by
             // ImportLog_ButtonClicked.
@@ -804,7 +804,7 @@ namespace HeapAnalyzer {
 
         public void DisplayModuleStatsDialog<T>(T unit)
         {
-            if (this.initState3 < 1)
+            if (this.windowInitState < 1)
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             moduleHeapDialog.heapStatsUserControl.Title = "Running Module Heap Stats";
             if (moduleHeapDialog.heapStatsUserControl.Visibility != Visibility.Visible)
@@ -814,7 +814,7 @@ namespace HeapAnalyzer {
 
         public void DisplayBucketizerDialog<T>(T unit)
         {
-            if (this.initState3 < 1)
+            if (this.windowInitState < 1)
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             if (bucketInfoDialog.bucketizerDialog.Visibility != Visibility.Visible)
                 bucketInfoDialog.bucketizerDialog.Show();
@@ -825,7 +825,7 @@ namespace HeapAnalyzer {
         [CompilationArgumentCounts(new int[] { 1, 1, 1 })]
         public void ProgressUpdate(nint user, uint cal_id, uint progress)
         {
-            if (this.initState3 < 1)
+            if (this.windowInitState < 1)
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             // Progress callbacks may come from outside the UI thread, so the bar update is queued
             // with BeginInvoke and the caller is not blocked.

@@ -286,7 +286,7 @@ namespace HeapAnalyzer {
             this.windowInitState = 1;
 
             // Registered first, ahead of every step below that logs.
-            Log.Register.Invoke((FSharpFunc<string, Unit>)new EventBindings2.LogLineHandler(this));
+            Log.Register.Invoke(new EventBindings2.LogLineHandler(this));
             this.CALinitialize<Unit>(null);
             // Each block below subscribes one event on the control passed to the attacher and
             // routes it to the handler in the last argument. The attacher class name does not
@@ -296,207 +296,207 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapDumpClickSubscriber(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.HeapDumpClickUnsubscriber(button),
+                            new EventBindings2.HeapDumpClickSubscriber(button),
+                            new EventBindings2.HeapDumpClickUnsubscriber(button),
                             new EventBindings2.RoutedEventAdapterFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapDumpRoutedHandler(this));
+                    new EventBindings2.HeapDumpRoutedHandler(this));
             ListView listView = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList;
             CommonExtensions
                 .AddToObservable<SelectionChangedEventArgs>(
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ListViewSelectionSubscriber(listView),
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ListViewSelectionUnsubscriber(listView),
+                        new EventBindings2.ListViewSelectionSubscriber(listView),
+                        new EventBindings2.ListViewSelectionUnsubscriber(listView),
                         new EventBindings2.SelectionChangedAdapterFactory()),
-                    (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.HeapDumpSelectionHandler(this));
+                    new EventBindings2.HeapDumpSelectionHandler(this));
             ComboBox comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets;
             CommonExtensions
                 .AddToObservable<SelectionChangedEventArgs>(
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboBoxSelectionSubscriber(comboBox),
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboBoxSelectionUnsubscriber(comboBox),
+                        new EventBindings2.ComboBoxSelectionSubscriber(comboBox),
+                        new EventBindings2.ComboBoxSelectionUnsubscriber(comboBox),
                         new EventBindings2.SelectionChangedForwarderFactory()),
-                    (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.TargetSelectionHandler(this));
+                    new EventBindings2.TargetSelectionHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).exploreButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.RoutedButtonSubscriber(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.RoutedButtonUnsubscriber(button),
+                            new EventBindings2.RoutedButtonSubscriber(button),
+                            new EventBindings2.RoutedButtonUnsubscriber(button),
                             new EventBindings2.RoutedEventForwarderFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ExploreDumpsRoutedHandler(this));
+                    new EventBindings2.ExploreDumpsRoutedHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickAdder(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ButtonClickRemover(button),
+                            new EventBindings2.ButtonClickAdder(button),
+                            new EventBindings2.ButtonClickRemover(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SearchCall(this));
+                    new EventBindings2.SearchCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).compareDumpsButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.CompareCall(this));
+                    new EventBindings2.CompareCall(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportCall(this));
+                    new EventBindings2.ImportCall(this));
             comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets;
             CommonExtensions
                 .AddToObservable<EventArgs>(
                     RuntimeHelpers
                         .CreateEvent<EventHandler, EventArgs>(
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.ComboBoxDropDownOpenedAttacher(comboBox),
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.ComboBoxDropDownOpenedDetacher(comboBox),
+                            new EventBindings2.ComboBoxDropDownOpenedAttacher(comboBox),
+                            new EventBindings2.ComboBoxDropDownOpenedDetacher(comboBox),
                             new EventBindings2.EventArgsForwarderFactory()),
-                    (FSharpFunc<EventArgs, Unit>) new EventBindings2.RefreshTargetsCall(this));
+                    new EventBindings2.RefreshTargetsCall(this));
             TabControl tabControl = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainTabs;
             CommonExtensions
                 .AddToObservable<SelectionChangedEventArgs>(
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.TabSelectionAdder(tabControl),
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.TabSelectionRemover(tabControl),
+                        new EventBindings2.TabSelectionAdder(tabControl),
+                        new EventBindings2.TabSelectionRemover(tabControl),
                         new EventBindings2.SelectionChangedForwarderFactory()),
-                    (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.TabSelectionForwarder(this));
+                    new EventBindings2.TabSelectionForwarder(this));
             comboBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).cboProperty;
             CommonExtensions
                 .AddToObservable<SelectionChangedEventArgs>(
                     RuntimeHelpers.CreateEvent<SelectionChangedEventHandler, SelectionChangedEventArgs>(
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboSelectionAdder(comboBox),
-                        (FSharpFunc<SelectionChangedEventHandler, Unit>) new EventBindings2.ComboSelectionRemover(comboBox),
+                        new EventBindings2.ComboSelectionAdder(comboBox),
+                        new EventBindings2.ComboSelectionRemover(comboBox),
                         new EventBindings2.SelectionChangedForwarderFactory()),
-                    (FSharpFunc<SelectionChangedEventArgs, Unit>) new EventBindings2.ComboSelectionForwarder(this));
+                    new EventBindings2.ComboSelectionForwarder(this));
             Window window = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainWindow;
             CommonExtensions
                 .AddToObservable<EventArgs>(
                     RuntimeHelpers
                         .CreateEvent<EventHandler, EventArgs>(
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.WindowClosedAdder(window),
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.WindowClosedRemover(window),
+                            new EventBindings2.WindowClosedAdder(window),
+                            new EventBindings2.WindowClosedRemover(window),
                             new EventBindings2.EventArgsForwarderFactory()),
-                    (FSharpFunc<EventArgs, Unit>) new EventBindings2.WindowCloseForwarder(this));
+                    new EventBindings2.WindowCloseForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnNegDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.NegDiffForwarder(this));
+                    new EventBindings2.NegDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnPosDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.PosDiffForwarder(this));
+                    new EventBindings2.PosDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnZeroDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ZeroDiffForwarder(this));
+                    new EventBindings2.ZeroDiffForwarder(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ResetDiffForwarder(this));
+                    new EventBindings2.ResetDiffForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapStatButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapStatClickForwarder(this));
+                    new EventBindings2.HeapStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).pageHeapStatButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapPageStatClickForwarder(this));
+                    new EventBindings2.HeapPageStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).moduleHeapStatButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapModuleStatClickForwarder(this));
+                    new EventBindings2.HeapModuleStatClickForwarder(this));
 
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketizerButton;
             CommonExtensions.AddToObservable<RoutedEventArgs>(
                 RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                    (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                    new EventBindings2.SharedButtonClickAttacher(button),
+                    new EventBindings2.SharedButtonClickDetacher(button),
                     new EventBindings2.RoutedEventHandlerFactory()),
-                (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.BucketizerClickHandler(this));
+                new EventBindings2.BucketizerClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SharedButtonClickDetacher(button),
+                            new EventBindings2.SharedButtonClickAttacher(button),
+                            new EventBindings2.SharedButtonClickDetacher(button),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.LogOnDeviceClickHandler(this));
+                    new EventBindings2.LogOnDeviceClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importLogButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.ImportLogClickDetacher(button),
+                            new EventBindings2.ImportLogClickAttacher(button),
+                            new EventBindings2.ImportLogClickDetacher(button),
                             new EventBindings2.ImportLogHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ImportLogClickHandler(this));
+                    new EventBindings2.ImportLogClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).SetConfigButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.SetConfigClickDetacher(button),
+                            new EventBindings2.SetConfigClickAttacher(button),
+                            new EventBindings2.SetConfigClickDetacher(button),
                             new EventBindings2.SetConfigHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.SetConfigClickHandler(this));
+                    new EventBindings2.SetConfigClickHandler(this));
             button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).GetConfigButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigClickAttacher(button),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.GetConfigClickDetacher(button),
+                            new EventBindings2.GetConfigClickAttacher(button),
+                            new EventBindings2.GetConfigClickDetacher(button),
                             new EventBindings2.GetConfigHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.GetConfigClickHandler(this));
+                    new EventBindings2.GetConfigClickHandler(this));
 
             // This checkbox is bound twice, once in each of the two blocks. The _Clicked handlers
             // read IsChecked rather than the event, so they set the same state whichever binding
@@ -506,133 +506,133 @@ namespace HeapAnalyzer {
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DelayFreeCheckedDetacher(checkBox),
+                            new EventBindings2.DelayFreeCheckedAttacher(checkBox),
+                            new EventBindings2.DelayFreeCheckedDetacher(checkBox),
                             new EventBindings2.DelayFreeCheckedHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxClickHandler(this));
+                    new EventBindings2.DelayFreeCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DelayedFreeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.DelayFreeUncheckedHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DelayFreeCheckBoxUncheckedHandler(this));
+                    new EventBindings2.DelayFreeCheckBoxUncheckedHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.DebugBreakHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
+                    new EventBindings2.DebugBreakCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).DebugBreakCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.DebugBreakUncheckedDetacher(checkBox),
+                            new EventBindings2.DebugBreakUncheckedAttacher(checkBox),
+                            new EventBindings2.DebugBreakUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.DebugBreakCheckBoxClickHandler(this));
+                    new EventBindings2.DebugBreakCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
+                    new EventBindings2.MemoryFenceForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MemoryFenceForwarder(this));
+                    new EventBindings2.MemoryFenceForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
+                    new EventBindings2.MallocProfileForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).EnableMallocProfileCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.MallocProfileForwarder(this));
+                    new EventBindings2.MallocProfileForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
+                    new EventBindings2.HeapNodeDebugForwarder(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.HeapNodeDebugForwarder(this));
+                    new EventBindings2.HeapNodeDebugForwarder(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
+                    new EventBindings2.ClassIdCheckBoxClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.ClassIdCheckBoxClickHandler(this));
+                    new EventBindings2.ClassIdCheckBoxClickHandler(this));
 
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxCheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxCheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
+                    new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
             checkBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).KeepDefaultBucketSizeCheckBox;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
-                            (FSharpFunc<RoutedEventHandler, Unit>) new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedAttacher(checkBox),
+                            new EventBindings2.CheckBoxUncheckedDetacher(checkBox),
                             new EventBindings2.RoutedEventHandlerFactory()),
-                    (FSharpFunc<RoutedEventArgs, Unit>) new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
+                    new EventBindings2.KeepDefaultBucketSizeClickHandler(this));
 
 
             System.Windows.Controls.TextBox textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox;
@@ -640,60 +640,60 @@ namespace HeapAnalyzer {
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
+                            new EventBindings2.PreviewTextInputSubscriber(textBox),
+                            new EventBindings2.PreviewTextInputUnsubscriber(textBox),
                             new EventBindings2.TextCompositionHandlerBuilder()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
+                    new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
+                            new EventBindings2.TextChangedSubscriber(textBox),
+                            new EventBindings2.TextChangedUnsubscriber(textBox),
                             new EventBindings2.TextChangedHandlerBuilder()),
-                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalBucketsTextChangedHandler(this));
+                    new EventBindings2.TotalBucketsTextChangedHandler(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox;
             CommonExtensions
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
+                            new EventBindings2.PreviewTextInputSubscriber(textBox),
+                            new EventBindings2.PreviewTextInputUnsubscriber(textBox),
                             new EventBindings2.TextCompositionHandlerBuilder()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
+                    new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
+                            new EventBindings2.TextChangedSubscriber(textBox),
+                            new EventBindings2.TextChangedUnsubscriber(textBox),
                             new EventBindings2.TextChangedHandlerBuilder()),
-                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalNodesTrackedTextChangedClosure(this));
+                    new EventBindings2.TotalNodesTrackedTextChangedClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox;
             CommonExtensions
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputAttacher(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputDetacher(textBox),
+                            new EventBindings2.PreviewTextInputAttacher(textBox),
+                            new EventBindings2.PreviewTextInputDetacher(textBox),
                             new EventBindings2.TextCompositionHandlerFactory()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.TotalBucketsPreviewInputClosure(this));
+                    new EventBindings2.TotalBucketsPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedAttacher(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedDetacher(textBox),
+                            new EventBindings2.TextChangedAttacher(textBox),
+                            new EventBindings2.TextChangedDetacher(textBox),
                             new EventBindings2.TextChangedHandlerFactory()),
-                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.TotalClassIDsTextChangedClosure(this));
+                    new EventBindings2.TotalClassIDsTextChangedClosure(this));
 
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalDelayedFreeCountTextBox;
@@ -701,39 +701,39 @@ namespace HeapAnalyzer {
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputSubscriber(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnsubscriber(textBox),
+                            new EventBindings2.PreviewTextInputSubscriber(textBox),
+                            new EventBindings2.PreviewTextInputUnsubscriber(textBox),
                             new EventBindings2.TextCompositionHandlerBuilder()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.DelayedFreeCountPreviewInputClosure(this));
+                    new EventBindings2.DelayedFreeCountPreviewInputClosure(this));
 
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
             CommonExtensions
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputBinder(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputUnbinder(textBox),
+                            new EventBindings2.PreviewTextInputBinder(textBox),
+                            new EventBindings2.PreviewTextInputUnbinder(textBox),
                             new EventBindings2.TextCompositionHandlerMaker()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.MemoryFenceSizePreviewInputClosure(this));
+                    new EventBindings2.MemoryFenceSizePreviewInputClosure(this));
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox;
             CommonExtensions
                 .AddToObservable<TextChangedEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedSubscriber(textBox),
-                            (FSharpFunc<TextChangedEventHandler, Unit>) new EventBindings2.TextChangedUnsubscriber(textBox),
+                            new EventBindings2.TextChangedSubscriber(textBox),
+                            new EventBindings2.TextChangedUnsubscriber(textBox),
                             new EventBindings2.TextChangedHandlerBuilder()),
-                    (FSharpFunc<TextChangedEventArgs, Unit>) new EventBindings2.MemoryFenceSizeTextChangedClosure(this));
+                    new EventBindings2.MemoryFenceSizeTextChangedClosure(this));
             
             textBox = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFencePatternTextBox;
             CommonExtensions
                 .AddToObservable<TextCompositionEventArgs>(
                     RuntimeHelpers
                         .CreateEvent<TextCompositionEventHandler, TextCompositionEventArgs>(
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputRegistrar(textBox),
-                            (FSharpFunc<TextCompositionEventHandler, Unit>) new EventBindings2.PreviewTextInputDeregistrar(textBox),
+                            new EventBindings2.PreviewTextInputRegistrar(textBox),
+                            new EventBindings2.PreviewTextInputDeregistrar(textBox),
                             new EventBindings2.TextCompositionHandlerProvider()),
-                    (FSharpFunc<TextCompositionEventArgs, Unit>) new EventBindings2.MemoryFencePatternPreviewInputClosure(this));
+                    new EventBindings2.MemoryFencePatternPreviewInputClosure(this));
             
 
             DispatcherTimer timer = this.OnDeviceButtonTimer;
@@ -741,10 +741,10 @@ namespace HeapAnalyzer {
                 .AddToObservable<EventArgs>(
                     RuntimeHelpers
                         .CreateEvent<EventHandler, EventArgs>(
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DeviceLoggingTimerTickSubscriber(timer),
-                            (FSharpFunc<EventHandler, Unit>) new EventBindings2.DeviceLoggingTimerTickUnsubscriber(timer),
+                            new EventBindings2.DeviceLoggingTimerTickSubscriber(timer),
+                            new EventBindings2.DeviceLoggingTimerTickUnsubscriber(timer),
                             new EventBindings2.EventArgsHandlerFactory()),
-                    (FSharpFunc<EventArgs, Unit>) new EventBindings2.DeviceLoggingTimeOutClosure(this));
+                    new EventBindings2.DeviceLoggingTimeOutClosure(this));
 
             // This is the 6-second wait before the on-device logging button becomes usable again.
             this.OnDeviceButtonTimer.Interval = new TimeSpan(0, 0, 6);
@@ -787,7 +787,7 @@ namespace HeapAnalyzer {
             // Show is called only when the dialog is hidden, and Focus brings an open one forward.
             if (heapDialog.heapStatsUserControl.Visibility != Visibility.Visible)
                 heapDialog.heapStatsUserControl.Show();
-            bool focused = heapDialog.heapStatsUserControl.Focus();
+            heapDialog.heapStatsUserControl.Focus();
         }
 
         public void DisplayPageHeapStatsDialog<T>(T unit)
@@ -799,7 +799,7 @@ namespace HeapAnalyzer {
             pageHeapDialog.heapStatsUserControl.Title = "Page Heap Stats";
             if (pageHeapDialog.heapStatsUserControl.Visibility != Visibility.Visible)
                 pageHeapDialog.heapStatsUserControl.Show();
-            bool focused = pageHeapDialog.heapStatsUserControl.Focus();
+            pageHeapDialog.heapStatsUserControl.Focus();
         }
 
         public void DisplayModuleStatsDialog<T>(T unit)
@@ -809,7 +809,7 @@ namespace HeapAnalyzer {
             moduleHeapDialog.heapStatsUserControl.Title = "Running Module Heap Stats";
             if (moduleHeapDialog.heapStatsUserControl.Visibility != Visibility.Visible)
                 moduleHeapDialog.heapStatsUserControl.Show();
-            bool focused = moduleHeapDialog.heapStatsUserControl.Focus();
+            moduleHeapDialog.heapStatsUserControl.Focus();
         }
 
         public void DisplayBucketizerDialog<T>(T unit)
@@ -818,7 +818,7 @@ namespace HeapAnalyzer {
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             if (bucketInfoDialog.bucketizerDialog.Visibility != Visibility.Visible)
                 bucketInfoDialog.bucketizerDialog.Show();
-            bool focused = bucketInfoDialog.bucketizerDialog.Focus();
+            bucketInfoDialog.bucketizerDialog.Focus();
 
         }
 
@@ -829,14 +829,14 @@ namespace HeapAnalyzer {
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
             // Progress callbacks may come from outside the UI thread, so the bar update is queued
             // with BeginInvoke and the caller is not blocked.
-            var result = dumpProgress.Dispatcher.BeginInvoke((Delegate)new Action(new EventBindings2.DumpProgressUpdater(this, progress).Invoke), new object[0]);
+            dumpProgress.Dispatcher.BeginInvoke(new Action(new EventBindings2.DumpProgressUpdater(this, progress).Invoke), new object[0]);
         }
 
         internal string GetSelectedItem<T>(T selectedItem) where T : class
         {
             // A null selection becomes "", so callers can test Length instead of checking for
             // null.
-            return (object)selectedItem != null ? selectedItem.ToString() : "";
+            return selectedItem != null ? selectedItem.ToString() : "";
         }
 
 
@@ -995,7 +995,7 @@ namespace HeapAnalyzer {
                             bucketEntries.Add(new ListEntry(i, bucketSize.ToString(), false));
                         }
 
-                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.ItemsSource = (System.Collections.IEnumerable)bucketEntries;
+                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.ItemsSource = bucketEntries;
                         status = HeapDbgFunctions.GetConfigSettings((uint)calId, "global/enableNodeDebug", ref outval);
                         if (outval == 1)
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).HeapNodeDebugCheckBox.IsChecked = new bool?(true);
@@ -1026,7 +1026,7 @@ namespace HeapAnalyzer {
                             status = HeapDbgFunctions.GetConfigSettings((uint)calId, "nodeDebug/size" + i.ToString(), ref nodeSize);
                             nodeEntries.Add(new ListEntry(i, nodeSize.ToString(), false));
                         }
-                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.ItemsSource = (System.Collections.IEnumerable)nodeEntries;
+                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.ItemsSource = nodeEntries;
                         status = HeapDbgFunctions.GetConfigSettings((uint)calId, "nodeDebug/enableClassIdMapping", ref outval);
                         if (outval == 1)
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDMappingCheckBox.IsChecked = new bool?(true);
@@ -1044,7 +1044,7 @@ namespace HeapAnalyzer {
                             // SetConfig_ButtonClicked accepts this form back as is.
                             classIdEntries.Add(new ListEntry(i, "0x" + Convert.ToString(classId, 16).ToUpper(), true));
                         }
-                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.ItemsSource = (System.Collections.IEnumerable)classIdEntries;
+                        LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.ItemsSource = classIdEntries;
                         Log.Debug.Invoke("Getting config items from device is done.");
                     }
                     else
@@ -1098,8 +1098,8 @@ namespace HeapAnalyzer {
         {
             // FileSystemWatcher events arrive on thread-pool threads, so rebinding the list is
             // queued on the list's dispatcher rather than done inline.
-            var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList.Dispatcher.BeginInvoke(
-                (Delegate)new Action(new EventBindings2.HeapDumpsSourceBinder(this).Invoke), new object[0]);
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList.Dispatcher.BeginInvoke(
+                new Action(new EventBindings2.HeapDumpsSourceBinder(this).Invoke), new object[0]);
         }
 
         internal void NewDump(string target)
@@ -1156,20 +1156,20 @@ namespace HeapAnalyzer {
                         .AddToObservable<System.ComponentModel.DoWorkEventArgs>(
                             RuntimeHelpers
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkSubscriber(backgroundWorker),
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.DoWorkUnsubscriber(backgroundWorker),
+                                    new EventBindings2.DoWorkSubscriber(backgroundWorker),
+                                    new EventBindings2.DoWorkUnsubscriber(backgroundWorker),
                                     new EventBindings2.DoWorkHandlerFactory()),
-                            (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.NewDumpWorkItem(this, target));
+                            new EventBindings2.NewDumpWorkItem(this, target));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
                             RuntimeHelpers.CreateEvent<System.ComponentModel.RunWorkerCompletedEventHandler, System.ComponentModel.RunWorkerCompletedEventArgs>(
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedSubscriber(backgroundWorker),
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.RunWorkerCompletedUnsubscriber(backgroundWorker),
+                                new EventBindings2.RunWorkerCompletedSubscriber(backgroundWorker),
+                                new EventBindings2.RunWorkerCompletedUnsubscriber(backgroundWorker),
                                 new EventBindings2.RunWorkerCompletedHandlerFactory()),
-                            (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.DumpCompletedDispatcher(this));
+                            new EventBindings2.DumpCompletedDispatcher(this));
                     // The target name travels as the worker argument, and NewDumpWorkItem also
                     // holds it.
-                    backgroundWorker.RunWorkerAsync((object)target.ToString());
+                    backgroundWorker.RunWorkerAsync(target.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -1197,17 +1197,17 @@ namespace HeapAnalyzer {
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList.ScrollIntoView(LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpsList.SelectedItem);
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Hidden;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchBox.Text = "";
-                        string path = SeqModule.Head<string>((IEnumerable<string>)Directory
+                        string path = SeqModule.Head<string>(Directory
                             .EnumerateFiles(HeapAnalyzerPaths.DumpDirectory, selectedDump));
                         Log.Debug.Invoke("Selected heapdump " + selectedDump);
                         string[] lines = SeqModule
-                            .ToArray<string>((IEnumerable<string>)System.IO.File.ReadAllLines(path));
+                            .ToArray<string>(System.IO.File.ReadAllLines(path));
                         // A file in which the filter keeps no line is reported as empty and the
                         // tabs are hidden. No HeapDump is built, and heapDumpInstance keeps the
                         // previous dump.
                         if (SeqModule
                             .Length<string>(SeqModule
-                                .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.LineStartsWithZeroXFilter(), (IEnumerable<string>)lines)) == 0)
+                                .Filter<string>(new EventBindings2.LineStartsWithZeroXFilter(), lines)) == 0)
                         {
                             Log.Debug.Invoke("The selected heapdump file is empty");
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).generalStatsPanel.Visibility = Visibility.Hidden;
@@ -1218,10 +1218,10 @@ namespace HeapAnalyzer {
                         {
                             HeapDump heapDump = new HeapDump(path);
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpInstance = FSharpOption<HeapDump>.Some(heapDump);
-                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainTabs.DataContext = (object)heapDump;
-                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridAllNodes.ItemsSource = (System.Collections.IEnumerable)heapDump.heapNodes;
-                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridUsageByProperty.ItemsSource = (System.Collections.IEnumerable)heapDump.propTable;
-                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).generalStatsPanel.DataContext = (object)heapDump;
+                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainTabs.DataContext = heapDump;
+                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridAllNodes.ItemsSource = heapDump.heapNodes;
+                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridUsageByProperty.ItemsSource = heapDump.propTable;
+                            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).generalStatsPanel.DataContext = heapDump;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).mainTabs.Visibility = Visibility.Visible;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).generalStatsPanel.Visibility = Visibility.Visible;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).filterBarPanel.Visibility = Visibility.Visible;
@@ -1357,8 +1357,8 @@ namespace HeapAnalyzer {
             // counts. The array is passed through NonEmptyPropertyFilter before it is returned.
             return SeqModule
                 .ToArray<ComparedAggTableEntry>(SeqModule
-                    .Filter<ComparedAggTableEntry>((FSharpFunc<ComparedAggTableEntry, bool>) new EventBindings2.NonEmptyPropertyFilter(),
-                        (IEnumerable<ComparedAggTableEntry>)entries));
+                    .Filter<ComparedAggTableEntry>(new EventBindings2.NonEmptyPropertyFilter(),
+                        entries));
         }
 
         internal void compareBtnHandler<T>(T unit)
@@ -1391,7 +1391,7 @@ namespace HeapAnalyzer {
 
                 // The second dump is found by its list name, used as a search pattern in the dump
                 // directory. Head throws if the file has gone, and the catch handles that.
-                string path = SeqModule.Head<string>((IEnumerable<string>)Directory
+                string path = SeqModule.Head<string>(Directory
                     .EnumerateFiles(HeapAnalyzerPaths.DumpDirectory, heapdump2));
                 HeapDump secondDump = new HeapDump(path);
                 secondDump.CompareDumpsTables<Unit>(null);
@@ -1402,7 +1402,7 @@ namespace HeapAnalyzer {
                 // it is already 0 raises no SelectionChanged, so cboCtrlClkEvtHdlr would not
                 // refresh the grid.
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                    (System.Collections.IEnumerable)this.ownerCompareTable;
+                    this.ownerCompareTable;
                 // Index 0 is the owner table, matching the ItemsSource set just above and the
                 // switch in cboCtrlClkEvtHdlr.
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).cboProperty.SelectedIndex = 0;
@@ -1425,15 +1425,15 @@ namespace HeapAnalyzer {
             {
                 case 0:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.ownerCompareTable;
+                        this.ownerCompareTable;
                     break;
                 case 1:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.tagCompareTable;
+                        this.tagCompareTable;
                     break;
                 case 2:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.contextIdCompareTable;
+                        this.contextIdCompareTable;
                     break;
             }
 
@@ -1450,7 +1450,7 @@ namespace HeapAnalyzer {
             // Seq.find throws KeyNotFoundException when no row matches, so a flag that is set must
             // come with stats that contain a matching row.
             return SeqModule
-                .Find<GeneralStatsNode>((FSharpFunc<GeneralStatsNode, bool>) new EventBindings2.FilterStringPredicate(), summarySeq).PropVal;
+                .Find<GeneralStatsNode>(new EventBindings2.FilterStringPredicate(), summarySeq).PropVal;
         }
 
         internal void tabCtrlClkEvtHdlr<T>(T unit)
@@ -1472,12 +1472,12 @@ namespace HeapAnalyzer {
                     if (this.allNodesGridFilterFlag == flagSet)
                     {
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource =
-                            (System.Collections.IEnumerable)this.allNodesGridFilterStats;
+                            this.allNodesGridFilterStats;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility =
                             Visibility.Visible;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchBox.Text =
                             this.getFilterString(
-                                SeqModule.Cast<GeneralStatsNode>((System.Collections.IEnumerable)this
+                                SeqModule.Cast<GeneralStatsNode>(this
                                     .allNodesGridFilterStats));
                     }
                     else
@@ -1493,12 +1493,12 @@ namespace HeapAnalyzer {
                     if (this.contextidGridFilterFlag == flagSet)
                     {
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource =
-                            (System.Collections.IEnumerable)this.contextidGridFilterStats;
+                            this.contextidGridFilterStats;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility =
                             Visibility.Visible;
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).searchBox.Text =
                             this.getFilterString(
-                                SeqModule.Cast<GeneralStatsNode>((System.Collections.IEnumerable)this
+                                SeqModule.Cast<GeneralStatsNode>(this
                                     .contextidGridFilterStats));
                     }
                     else
@@ -1557,9 +1557,9 @@ namespace HeapAnalyzer {
                         {
                             HeapDump heapDump = heapDumpInstance.Value;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridUsageByProperty.ItemsSource =
-                                (System.Collections.IEnumerable) SeqModule
+                                SeqModule
                                     .ToArray<PropertyBySize>(SeqModule
-                                        .Cast<PropertyBySize>((System.Collections.IEnumerable) heapDump
+                                        .Cast<PropertyBySize>(heapDump
                                             .SearchInCollection(itemsSource, pattern)));
                             this.contextidGridFilterSummary(pattern);
                         }
@@ -1573,7 +1573,7 @@ namespace HeapAnalyzer {
                         {
                             HeapDump heapDump = heapDumpInstance.Value;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridUsageByProperty.ItemsSource =
-                                (System.Collections.IEnumerable)heapDump.propTable;
+                                heapDump.propTable;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility =
                                 Visibility.Hidden;
                             this.contextidGridFilterFlag = false;
@@ -1593,9 +1593,9 @@ namespace HeapAnalyzer {
                         {
                             HeapDump heapDump = heapDumpInstance.Value;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridAllNodes.ItemsSource =
-                                (System.Collections.IEnumerable) SeqModule
+                                SeqModule
                                     .ToArray<HeapNode>(SeqModule
-                                        .Cast<HeapNode>((System.Collections.IEnumerable) heapDump
+                                        .Cast<HeapNode>(heapDump
                                             .SearchInCollection(itemsSource, pattern)));
                             this.allNodesGridFilterSummary(pattern);
                         }
@@ -1607,7 +1607,7 @@ namespace HeapAnalyzer {
                         {
                             HeapDump heapDump = heapDumpInstance.Value;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridAllNodes.ItemsSource =
-                                (System.Collections.IEnumerable)heapDump.heapNodes;
+                                heapDump.heapNodes;
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility =
                                 Visibility.Hidden;
                             this.allNodesGridFilterFlag = false;
@@ -1639,7 +1639,7 @@ namespace HeapAnalyzer {
                     SeqModule.Length<string>(SeqModule.Distinct<string>(SeqModule.Map<HeapNode, string>(new EventBindings2.ContextIdSelector(), nodes)))))
             };
             this.allNodesGridFilterFlag = true;
-            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = (System.Collections.IEnumerable)this.allNodesGridFilterStats;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = this.allNodesGridFilterStats;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Visible;
         }
 
@@ -1662,7 +1662,7 @@ namespace HeapAnalyzer {
                     string.Join(" ", SeqModule.Distinct<string>(SeqModule.Map<PropertyBySize, string>(FSharpFunc<PropertyBySize, string>.FromConverter(row => row.modname), rows)))))
             };
             this.contextidGridFilterFlag = true;
-            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = (System.Collections.IEnumerable)this.contextidGridFilterStats;
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dGridSrchStats.ItemsSource = this.contextidGridFilterStats;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).srchStatsPanel.Visibility = Visibility.Visible;
         }
 
@@ -1683,10 +1683,10 @@ namespace HeapAnalyzer {
             CommonExtensions
                 .AddToObservable<System.IO.FileSystemEventArgs>(
                     RuntimeHelpers.CreateEvent<System.IO.FileSystemEventHandler, System.IO.FileSystemEventArgs>(
-                        (FSharpFunc<FileSystemEventHandler, Unit>) new EventBindings2.FileDeletedSubscriber(watcher),
-                        (FSharpFunc<FileSystemEventHandler, Unit>) new EventBindings2.FileDeletedUnsubscriber(watcher),
+                        new EventBindings2.FileDeletedSubscriber(watcher),
+                        new EventBindings2.FileDeletedUnsubscriber(watcher),
                         new EventBindings2.FileSystemEventHandlerFactory()),
-                    (FSharpFunc<System.IO.FileSystemEventArgs, Unit>) new EventBindings2.RefreshOnFileSystemEvent(this));
+                    new EventBindings2.RefreshOnFileSystemEvent(this));
             this.heapDumpDirWatcher.EnableRaisingEvents = true;
         }
 
@@ -1700,15 +1700,15 @@ namespace HeapAnalyzer {
                 double progress = double.Parse(
                     line.Substring(18),
                     NumberStyles.Float | NumberStyles.Integer,
-                    (IFormatProvider)CultureInfo.InvariantCulture);
-                var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke((Delegate)new Action(new EventBindings2.DumpProgressBarUpdater(this, progress).Invoke),
+                    CultureInfo.InvariantCulture);
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke(new Action(new EventBindings2.DumpProgressBarUpdater(this, progress).Invoke),
                         new object[0]);
             }
             else
             {
                 // The log can come from any thread, so appending is queued on the log window's
                 // dispatcher.
-                var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke((Delegate)new Action(new EventBindings2.LogLineAppender(this, line).Invoke),
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke(new Action(new EventBindings2.LogLineAppender(this, line).Invoke),
                         new object[0]);
             }
         }
@@ -1717,7 +1717,7 @@ namespace HeapAnalyzer {
         {
             IEnumerable<ComparedAggTableEntry> entries =
                 SeqModule
-                    .Cast<ComparedAggTableEntry>((System.Collections.IEnumerable)
+                    .Cast<ComparedAggTableEntry>(
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff
                             .ItemsSource);
             // Filters the grid's current rows. The other filter buttons are disabled so filters
@@ -1725,10 +1725,10 @@ namespace HeapAnalyzer {
             ComparedAggTableEntry[] filtered =
                 SeqModule
                     .ToArray<ComparedAggTableEntry>(SeqModule
-                        .Filter<ComparedAggTableEntry>((FSharpFunc<ComparedAggTableEntry, bool>) new EventBindings2.PositiveSizeDeltaPredicate(),
+                        .Filter<ComparedAggTableEntry>(new EventBindings2.PositiveSizeDeltaPredicate(),
                             entries));
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                (System.Collections.IEnumerable)filtered;
+                filtered;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnNegDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnZeroDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff.IsEnabled = true;
@@ -1738,17 +1738,17 @@ namespace HeapAnalyzer {
         {
             IEnumerable<ComparedAggTableEntry> entries =
                 SeqModule
-                    .Cast<ComparedAggTableEntry>((System.Collections.IEnumerable)
+                    .Cast<ComparedAggTableEntry>(
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff
                             .ItemsSource);
             // Filters the grid's current rows. Only reset brings back the full table.
             ComparedAggTableEntry[] filtered =
                 SeqModule
                     .ToArray<ComparedAggTableEntry>(SeqModule
-                        .Filter<ComparedAggTableEntry>((FSharpFunc<ComparedAggTableEntry, bool>) new EventBindings2.NegativeSizeDeltaPredicate(),
+                        .Filter<ComparedAggTableEntry>(new EventBindings2.NegativeSizeDeltaPredicate(),
                             entries));
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                (System.Collections.IEnumerable)filtered;
+                filtered;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnPosDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnZeroDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff.IsEnabled = true;
@@ -1758,17 +1758,17 @@ namespace HeapAnalyzer {
         {
             IEnumerable<ComparedAggTableEntry> entries =
                 SeqModule
-                    .Cast<ComparedAggTableEntry>((System.Collections.IEnumerable)
+                    .Cast<ComparedAggTableEntry>(
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff
                             .ItemsSource);
             // Filters the grid's current rows. Only reset brings back the full table.
             ComparedAggTableEntry[] filtered =
                 SeqModule
                     .ToArray<ComparedAggTableEntry>(SeqModule
-                        .Filter<ComparedAggTableEntry>((FSharpFunc<ComparedAggTableEntry, bool>) new EventBindings2.ZeroSizeDeltaPredicate(),
+                        .Filter<ComparedAggTableEntry>(new EventBindings2.ZeroSizeDeltaPredicate(),
                             entries));
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                (System.Collections.IEnumerable)filtered;
+                filtered;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnPosDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnNegDiff.IsEnabled = false;
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).btnResetDiff.IsEnabled = true;
@@ -1782,15 +1782,15 @@ namespace HeapAnalyzer {
             {
                 case 0:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.ownerCompareTable;
+                        this.ownerCompareTable;
                     break;
                 case 1:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.tagCompareTable;
+                        this.tagCompareTable;
                     break;
                 case 2:
                     LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).dgridDiff.ItemsSource =
-                        (System.Collections.IEnumerable)this.contextIdCompareTable;
+                        this.contextIdCompareTable;
                     break;
             }
 
@@ -1803,7 +1803,7 @@ namespace HeapAnalyzer {
         internal void RefreshTargets<T>(T unit)
         {
             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets.ItemsSource =
-                (System.Collections.IEnumerable)this.heapDumpManager.ListTargets();
+                this.heapDumpManager.ListTargets();
         }
 
         internal void messageHandlerForBckGrndThread(string line)
@@ -1812,7 +1812,7 @@ namespace HeapAnalyzer {
             // "Exception:Import File: ..." take this branch and are always logged.
             if (line.Contains("Exception") || line.Contains("Info"))
             {
-                var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke((Delegate)new Action(new EventBindings2.DebugLogLineWriter(line).Invoke),
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke(new Action(new EventBindings2.DebugLogLineWriter(line).Invoke),
                         new object[0]);
             }
             else
@@ -1828,7 +1828,7 @@ namespace HeapAnalyzer {
                 // lines without '=' are logged too. While it is empty they are dropped.
                 if (this.importDumpFileName.Length > 0)
                 {
-                    var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke((Delegate)new Action(new EventBindings2.DebugLogLineEmitter(line).Invoke),
+                    LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logWindow.Dispatcher.BeginInvoke(new Action(new EventBindings2.DebugLogLineEmitter(line).Invoke),
                             new object[0]);
                 }
             }
@@ -1838,18 +1838,18 @@ namespace HeapAnalyzer {
         {
             // The import runs on a worker thread, so the bar update is queued on the bar's
             // dispatcher.
-            var result = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importProgress.Dispatcher.BeginInvoke(
-                (Delegate)new Action(new EventBindings2.ImportProgressBarUpdater(this, progress).Invoke), new object[0]);
+            LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).importProgress.Dispatcher.BeginInvoke(
+                new Action(new EventBindings2.ImportProgressBarUpdater(this, progress).Invoke), new object[0]);
         }
 
         internal void importCrashDumpToHAFormat(string filename)
         {
             try
             {
-                string[] lines = SeqModule.ToArray<string>((IEnumerable<string>)System.IO.File.ReadLines(filename));
+                string[] lines = SeqModule.ToArray<string>(System.IO.File.ReadLines(filename));
                 int lineCount = lines.Length;
                 string[] addressLines = SeqModule.ToArray<string>(SeqModule
-                    .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.LineStartsWithAddressFilter(), (IEnumerable<string>)lines));
+                    .Filter<string>(new EventBindings2.LineStartsWithAddressFilter(), lines));
                 int nodeCount = addressLines.Length;
                 int lineIndex = 0;
                 int nodesImported = 0;
@@ -1985,21 +1985,21 @@ namespace HeapAnalyzer {
                         .AddToObservable<System.ComponentModel.DoWorkEventArgs>(
                             RuntimeHelpers
                                 .CreateEvent<System.ComponentModel.DoWorkEventHandler, System.ComponentModel.DoWorkEventArgs>(
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.ImportDoWorkSubscriber(backgroundWorker),
-                                    (FSharpFunc<System.ComponentModel.DoWorkEventHandler, Unit>) new EventBindings2.ImportDoWorkUnsubscriber(backgroundWorker),
+                                    new EventBindings2.ImportDoWorkSubscriber(backgroundWorker),
+                                    new EventBindings2.ImportDoWorkUnsubscriber(backgroundWorker),
                                     new EventBindings2.ImportDoWorkHandlerFactory()),
-                            (FSharpFunc<System.ComponentModel.DoWorkEventArgs, Unit>) new EventBindings2.ImportCrashDumpWorkItem(this, filename));
+                            new EventBindings2.ImportCrashDumpWorkItem(this, filename));
                     CommonExtensions
                         .AddToObservable<System.ComponentModel.RunWorkerCompletedEventArgs>(
                             RuntimeHelpers.CreateEvent<System.ComponentModel.RunWorkerCompletedEventHandler, System.ComponentModel.RunWorkerCompletedEventArgs
                             >(
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.ImportCompletedSubscriber(backgroundWorker),
-                                (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventHandler, Unit>) new EventBindings2.ImportCompletedUnsubscriber(backgroundWorker),
+                                new EventBindings2.ImportCompletedSubscriber(backgroundWorker),
+                                new EventBindings2.ImportCompletedUnsubscriber(backgroundWorker),
                                 new EventBindings2.CompletedHandlerFactory()),
-                            (FSharpFunc<System.ComponentModel.RunWorkerCompletedEventArgs, Unit>) new EventBindings2.ImportCompletionScheduler(this));
+                            new EventBindings2.ImportCompletionScheduler(this));
                     // The file name is the worker argument, and the import runs off the UI thread.
                     // Progress and messages come back through the dispatcher-queued handlers.
-                    backgroundWorker.RunWorkerAsync((object)filename.ToString());
+                    backgroundWorker.RunWorkerAsync(filename.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -2115,7 +2115,7 @@ namespace HeapAnalyzer {
                     if (returnCode == 0)
                     {
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton.Content =
-                            (object)"Stop On-device Logging";
+                            "Stop On-device Logging";
                         Log.Debug.Invoke("wait for logging to Start.");
                         // The button stays disabled until the 6-second timer fires
                         // OnDeviceLoggingTimeOut. That applies after starting and after stopping.
@@ -2133,7 +2133,7 @@ namespace HeapAnalyzer {
                     {
                         Log.Debug.Invoke("Stop logging on Device.");
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton.Content =
-                            (object)"Start On-device Logging";
+                            "Start On-device Logging";
                         LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).logOnDeviceButton.IsEnabled = false;
                         this.OnDeviceButtonTimer.Start();
                     }
@@ -2160,11 +2160,11 @@ namespace HeapAnalyzer {
             bool hasBuckets = false;
             try
             {
-                string[] lines = SeqModule.ToArray<string>((IEnumerable<string>)System.IO.File.ReadLines(fileName));
+                string[] lines = SeqModule.ToArray<string>(System.IO.File.ReadLines(fileName));
                 string[] trackerLines = SeqModule.ToArray<string>(SeqModule
-                    .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.HeapTrackerBeginFilter(), (IEnumerable<string>)lines));
+                    .Filter<string>(new EventBindings2.HeapTrackerBeginFilter(), lines));
                 string[] bigHeapLines = SeqModule.ToArray<string>(SeqModule
-                    .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.TotalBigHeapFilter(), (IEnumerable<string>)lines));
+                    .Filter<string>(new EventBindings2.TotalBigHeapFilter(), lines));
                 int trackerCount = trackerLines.Length;
                 for (int index = 0; index < trackerCount; index++)
                 {
@@ -2172,7 +2172,7 @@ namespace HeapAnalyzer {
                     // example, `...BEGINS <X> for ""######Y,...` gives the label "Y X".
                     string line = trackerLines[index].Replace("######HEAP TRACKER BEGINS <", "");
                     string[] entries = line.Replace("> for \"\"######", ",").Split(',');
-                    string[] headerParts = SeqModule.ToArray<string>((IEnumerable<string>)entries);
+                    string[] headerParts = SeqModule.ToArray<string>(entries);
                     string label = headerParts[1] + " " + headerParts[0];
                     // With no "Total Heap:" on the line, IndexOf is -1 and Substring throws. The
                     // catch below then ends parsing, and trackers already read stay in the
@@ -2184,20 +2184,20 @@ namespace HeapAnalyzer {
                     // entry per figure.
                     string[] heapParts = heapSection.Replace(")Total", ");Total").Replace(")Max", ");Max")
                         .Replace("dbgString: All,", ";").Replace("APPLET", ";APPLET").Split(';');
-                    entries = SeqModule.ToArray<string>((IEnumerable<string>)heapParts);
+                    entries = SeqModule.ToArray<string>(heapParts);
                     // Big-heap lines are paired with trackers by index, and only when both counts
                     // are equal. Otherwise no big-heap data is added.
                     if (bigHeapLines.Length == trackerCount)
                     {
                         string[] bigHeapParts = bigHeapLines[index].Replace("dbgString: All,", ";").Replace("APPLET", ";APPLET")
                             .Split(';');
-                        heapParts = SeqModule.ToArray<string>((IEnumerable<string>)bigHeapParts);
+                        heapParts = SeqModule.ToArray<string>(bigHeapParts);
                         Log.Debug.Invoke("processing big Heap");
                         entries = ArrayModule.Append<string>(entries, heapParts);
                     }
 
                     string[] pageHeapEntries = SeqModule.ToArray<string>(SeqModule
-                        .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.PageHeapFilter(), (IEnumerable<string>)entries));
+                        .Filter<string>(new EventBindings2.PageHeapFilter(), entries));
                     // Page-heap data needs exactly two matching entries. Split heap needs six, the
                     // plain totals three, and buckets at least two.
                     if (pageHeapEntries.Length == 2)
@@ -2208,7 +2208,7 @@ namespace HeapAnalyzer {
                     }
 
                     string[] splitHeapEntries = SeqModule.ToArray<string>(SeqModule
-                        .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.BigOrSmallLineFilter(), (IEnumerable<string>)entries));
+                        .Filter<string>(new EventBindings2.BigOrSmallLineFilter(), entries));
                     if (splitHeapEntries.Length == 6)
                     {
                         hasSplitHeap = true;
@@ -2220,7 +2220,7 @@ namespace HeapAnalyzer {
                     else if (splitHeapEntries.Length == 0)
                     {
                         string[] totalEntries = SeqModule.ToArray<string>(SeqModule
-                            .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.HeapTotalsFilter(), (IEnumerable<string>)entries));
+                            .Filter<string>(new EventBindings2.HeapTotalsFilter(), entries));
                         if (totalEntries.Length == 3)
                             this.heapDialog.AddTotalHeapStatsEntry(this.parseHeapBytes(totalEntries[0]),
                                 this.parseHeapBytes(totalEntries[1]), this.parseHeapBytes(totalEntries[2]), label);
@@ -2231,10 +2231,10 @@ namespace HeapAnalyzer {
                         Log.Debug.Invoke("log file split heap data corrupted.");
 
                     string[] appletEntries = SeqModule.ToArray<string>(SeqModule
-                        .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.AppletLineFilter(), (IEnumerable<string>)entries));
+                        .Filter<string>(new EventBindings2.AppletLineFilter(), entries));
                     this.moduleHeapDialog.AddMemClassEntryFromLog(appletEntries, label);
                     string[] bucketEntries = SeqModule.ToArray<string>(SeqModule
-                        .Filter<string>((FSharpFunc<string, bool>) new EventBindings2.BucketSizeLineFilter(), (IEnumerable<string>)entries));
+                        .Filter<string>(new EventBindings2.BucketSizeLineFilter(), entries));
                     if (bucketEntries.Length >= 2)
                     {
                         hasBuckets = true;
@@ -2346,22 +2346,22 @@ namespace HeapAnalyzer {
             }
         }
 
-        internal bool Validate(string stringVaule, int min, int max, bool isHex, bool dividedByEight)
+        internal bool Validate(string stringValue, int min, int max, bool isHex, bool dividedByEight)
         {
             int value = 0;
             bool isValid = true;
             try
             {
                 // Empty text counts as valid. Only non-empty input is parsed and range-checked.
-                if (((object) stringVaule).ToString().Length > 0)
+                if (stringValue.Length > 0)
                 {
                     // Convert.ToInt32 with base 16 accepts an optional "0x" or "0X" prefix. Values
                     // above 0x7FFFFFFF come out negative and fail a minimum of 0.
                     if (isHex)
-                        value = Convert.ToInt32(((object) stringVaule).ToString(), 16);
+                        value = Convert.ToInt32(stringValue, 16);
                     else
                     {
-                        value = int.Parse(((object) stringVaule).ToString());
+                        value = int.Parse(stringValue);
                         // The multiple-of-eight rule applies only to decimal input. For a minimum
                         // of 8: "24" passes, "20" fails (remainder 4) and "0" fails the minimum.
                         if (dividedByEight)
@@ -2701,9 +2701,9 @@ namespace HeapAnalyzer {
                 // List<T> raises no change notifications, so adding to or removing from the bound
                 // instance would not show. Clearing ItemsSource and setting it again forces the
                 // list to rebuild.
-                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.ItemsSource = (System.Collections.IEnumerable)null;
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.ItemsSource = null;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).BucketsListView.ItemsSource =
-                    (System.Collections.IEnumerable)dataSource;
+                    dataSource;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalBucketsTextBox.Background =
                     (Brush)new SolidColorBrush(Colors.White);
             }
@@ -2725,7 +2725,7 @@ namespace HeapAnalyzer {
             int result = 0;
             // HexNumber takes no "0x" prefix and no sign, so only hex digits get through when
             // typed. "x" is rejected, and the prefix is added when the value is sent.
-            if (!int.TryParse(e.Text, NumberStyles.HexNumber, (IFormatProvider) null, out result))
+            if (!int.TryParse(e.Text, NumberStyles.HexNumber, null, out result))
                 e.Handled = true;
         }
 
@@ -2766,9 +2766,9 @@ namespace HeapAnalyzer {
 
                 // Cleared and set again because the List<T> was changed in place and raises no
                 // change notification.
-                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.ItemsSource = (System.Collections.IEnumerable)null;
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.ItemsSource = null;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).NodesTrackedListBox.ItemsSource =
-                    (System.Collections.IEnumerable)dataSource;
+                    dataSource;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalNodesTrackedTextBox.Background =
                     (Brush)new SolidColorBrush(Colors.White);
             }
@@ -2811,9 +2811,9 @@ namespace HeapAnalyzer {
 
                 // Cleared and set again because the List<T> was changed in place and raises no
                 // change notification.
-                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.ItemsSource = (System.Collections.IEnumerable)null;
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.ItemsSource = null;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).ClassIDsTrackedListBox.ItemsSource =
-                    (System.Collections.IEnumerable)dataSource;
+                    dataSource;
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).TotalClassIDsTrackedTextBox.Background =
                     (Brush)new SolidColorBrush(Colors.White);
             }
@@ -2821,10 +2821,10 @@ namespace HeapAnalyzer {
 
         internal void MemoryFenceSizeTextBox_TextChanged<T>(T unit)
         {
-            string stringVaule = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox.Text;
+            string stringValue = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox.Text;
             // The size must be a decimal multiple of 8 and at least 8. Empty text passes, because
             // Validate accepts it.
-            bool isValid = this.Validate(stringVaule, 8, int.MaxValue, false, true);
+            bool isValid = this.Validate(stringValue, 8, int.MaxValue, false, true);
             if (!isValid)
             {
                 LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).MemoryFenceSizeTextBox.Background =
@@ -2875,7 +2875,7 @@ namespace HeapAnalyzer {
                         // the items.
                         if (target.Length > 0)
                             LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).targets.SelectedItem =
-                                (object)target;
+                                target;
                         else
                             Log.Debug.Invoke(
                                 "Target cannot be identified. Please manually select the Target.\nCmd Line Argument: " +

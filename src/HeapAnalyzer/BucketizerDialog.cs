@@ -51,7 +51,7 @@ namespace HeapAnalyzer
       this.defaultFrequency = 10;
       this.maxFrequency = 100000;
       this.bucketsInfoObj = BucketsInfo._instance;
-      this.dtHeapStats = (DispatcherTimer) null;
+      this.dtHeapStats = null;
       this.CALId = -1;
       this._close = false;
       this._isPolling = false;
@@ -69,19 +69,19 @@ namespace HeapAnalyzer
       this.btnImport.Click += (sender, e) => this.Import_ButtonClicked(e);
       this.bucketizerDialog.Closing += (sender, e) => this.BucketizerWindowCloseEventHandler(e);
       this.bucketizerDialog.Closed += (sender, e) => this.StatsWindowClosedEventHandler(e);
-      this.displayBucket1.Click += (sender, e) => this.DisplayBuchetsClicked(e);
-      this.displayBucket2.Click += (sender, e) => this.DisplayBuchetsClicked(e);
-      this.displayBucket3.Click += (sender, e) => this.DisplayBuchetsClicked(e);
-      this.displayBucket4.Click += (sender, e) => this.DisplayBuchetsClicked(e);
-      this.displayBucket5.Click += (sender, e) => this.DisplayBuchetsClicked(e);
-      ((UIElement) this.btnHeapStatStop).IsEnabled = false;
+      this.displayBucket1.Click += (sender, e) => this.DisplayBucketsClicked(e);
+      this.displayBucket2.Click += (sender, e) => this.DisplayBucketsClicked(e);
+      this.displayBucket3.Click += (sender, e) => this.DisplayBucketsClicked(e);
+      this.displayBucket4.Click += (sender, e) => this.DisplayBucketsClicked(e);
+      this.displayBucket5.Click += (sender, e) => this.DisplayBucketsClicked(e);
+      this.btnHeapStatStop.IsEnabled = false;
     }
 
     public void UpdateBucketizerGrid()
     {
-      ((ItemsControl) this.dGridBucketStats).ItemsSource = (System.Collections.IEnumerable) null;
+      this.dGridBucketStats.ItemsSource = null;
       List<BucketsInfo.BucketsInfoEntry> collection = this.bucketsInfoObj.bucketsInfoCollection;
-      ((ItemsControl) this.dGridBucketStats).ItemsSource = (System.Collections.IEnumerable) collection;
+      this.dGridBucketStats.ItemsSource = collection;
     }
 
     public void CloseWindow(bool close)
@@ -100,7 +100,7 @@ namespace HeapAnalyzer
       if (totalNumberofBuckets < 2)
       {
         Log.Debug.Invoke("Bucketizer is not turned on, please set enableMallocProfiling to 1 in the Heap1Wrapper config.ini.");
-        ((UIElement) this.btnHeapStatStart).IsEnabled = false;
+        this.btnHeapStatStart.IsEnabled = false;
       }
       else if (totalNumberofBuckets > 5)
       {
@@ -109,9 +109,9 @@ namespace HeapAnalyzer
       else
       {
         bucketsSupported = true;
-        ((UIElement) this.btnHeapStatStart).IsEnabled = true;
-        ((UIElement) this.btnExport).IsEnabled = true;
-        ((UIElement) this.btnImport).IsEnabled = true;
+        this.btnHeapStatStart.IsEnabled = true;
+        this.btnExport.IsEnabled = true;
+        this.btnImport.IsEnabled = true;
       }
       // Button state is re-evaluated even when the id is unchanged; only a new id clears the
       // collected rows.
@@ -122,7 +122,7 @@ namespace HeapAnalyzer
       BucketsInfo.BucketsInfoStore objectValue = this.bucketsInfoObj;
       List<BucketsInfo.BucketsInfoEntry> collection = objectValue.bucketsInfoCollection;
       collection.Clear();
-      ((ItemsControl) this.dGridBucketStats).ItemsSource = (System.Collections.IEnumerable) null;
+      this.dGridBucketStats.ItemsSource = null;
       if (!bucketsSupported)
         return;
       // Shows the first totalNumberofBuckets columns and their check boxes, e.g. 3 buckets shows
@@ -134,7 +134,7 @@ namespace HeapAnalyzer
         do
         {
           this.dGridBucketStats.Columns[index].Visibility = Visibility.Visible;
-          ((UIElement) this._displayCheckBoxes[index]).Visibility = Visibility.Visible;
+          this._displayCheckBoxes[index].Visibility = Visibility.Visible;
           ++index;
         }
         while (index != lastIndex + 1);
@@ -143,7 +143,7 @@ namespace HeapAnalyzer
       while (hiddenIndex < 5)
       {
         this.dGridBucketStats.Columns[hiddenIndex].Visibility = Visibility.Hidden;
-        ((UIElement) this._displayCheckBoxes[hiddenIndex]).Visibility = Visibility.Hidden;
+        this._displayCheckBoxes[hiddenIndex].Visibility = Visibility.Hidden;
         ++hiddenIndex;
       }
     }
@@ -154,10 +154,10 @@ namespace HeapAnalyzer
       {
         this.dtHeapStats.Stop();
         this._isPolling = false;
-        ((UIElement) this.btnHeapStatStart).IsEnabled = true;
-        ((UIElement) this.btnExport).IsEnabled = true;
-        ((UIElement) this.btnImport).IsEnabled = true;
-        ((UIElement) this.btnHeapStatStop).IsEnabled = false;
+        this.btnHeapStatStart.IsEnabled = true;
+        this.btnExport.IsEnabled = true;
+        this.btnImport.IsEnabled = true;
+        this.btnHeapStatStop.IsEnabled = false;
         Log.Debug.Invoke("Bucketizer stopped polling.");
       }
     }
@@ -178,7 +178,7 @@ namespace HeapAnalyzer
           worker.RunWorkerCompleted += (sender, e) => this.UpdateBucketizerGrid();
           // Makes WPF re-check command CanExecute states after new data arrives.
           worker.RunWorkerCompleted += (sender, e) => CommandManager.InvalidateRequerySuggested();
-          worker.RunWorkerAsync((object) num);
+          worker.RunWorkerAsync(num);
         }
       }
       catch (Exception exception)
@@ -239,7 +239,7 @@ namespace HeapAnalyzer
       // shown again with its data kept.
       if (!this._close)
         e.Cancel = true;
-      ((UIElement) this.bucketizerDialog).Visibility = Visibility.Hidden;
+      this.bucketizerDialog.Visibility = Visibility.Hidden;
     }
 
     internal void StatsWindowClosedEventHandler<TArgs>(TArgs args)
@@ -249,10 +249,10 @@ namespace HeapAnalyzer
 
     internal void startHeapStats_ButtonClicked<TArgs>(TArgs args)
     {
-      ((UIElement) this.btnHeapStatStart).IsEnabled = false;
-      ((UIElement) this.btnExport).IsEnabled = false;
-      ((UIElement) this.btnImport).IsEnabled = false;
-      ((UIElement) this.btnHeapStatStop).IsEnabled = true;
+      this.btnHeapStatStart.IsEnabled = false;
+      this.btnExport.IsEnabled = false;
+      this.btnImport.IsEnabled = false;
+      this.btnHeapStatStop.IsEnabled = true;
       int frequency = this.checkAndReturnValidFreq(this.cboStatFrequency.Text);
       // Writes the normalized value back so the box shows the interval in use.
       this.cboStatFrequency.Text = frequency.ToString();
@@ -309,13 +309,13 @@ namespace HeapAnalyzer
       this.StopPolling();
     }
 
-    internal void DisplayBuchetsClicked<TArgs>(TArgs args)
+    internal void DisplayBucketsClicked<TArgs>(TArgs args)
     {
       for (int index = 0; index < 5; ++index)
       {
         // Check boxes hidden for unused buckets keep their column hidden, whatever their checked
         // state.
-        if (((UIElement) this._displayCheckBoxes[index]).Visibility == Visibility.Visible)
+        if (this._displayCheckBoxes[index].Visibility == Visibility.Visible)
         {
           if (this._displayCheckBoxes[index].IsChecked == true)
             this.dGridBucketStats.Columns[index].Visibility = Visibility.Visible;
@@ -346,7 +346,7 @@ namespace HeapAnalyzer
           Log.Debug.Invoke("Info:updateBucketsInfoStats: no bucket info");
           // This runs on the BackgroundWorker thread, so StopPolling, which changes button state,
           // is queued to the window's dispatcher instead of being called directly.
-          DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke((Delegate) new Action(this.StopPolling), new object[0]);
+          DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
         }
       }
       catch (Exception exception)
@@ -354,7 +354,7 @@ namespace HeapAnalyzer
         Log.Debug.Invoke(exception.Message + " while in updateBucketsInfoStats");
         // Any failure while fetching stops polling, also through the dispatcher, so one bad poll
         // does not keep the timer firing.
-        DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke((Delegate) new Action(this.StopPolling), new object[0]);
+        DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
       }
     }
   }

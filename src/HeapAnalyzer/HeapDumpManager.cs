@@ -113,12 +113,12 @@ namespace HeapAnalyzer
 
                 return null;
               }), modulesInstall);
-              MessageBoxResult messageBoxResult = MessageBox.Show("Heap debug modules were installed on target " + target + ".\nA reset is required. Please retry after a reset." + "\n" + "Check Log window for error during module installation!", "Warning");
+              MessageBox.Show("Heap debug modules were installed on target " + target + ".\nA reset is required. Please retry after a reset." + "\n" + "Check Log window for error during module installation!", "Warning");
               Log.Debug.Invoke("Heap debug modules were installed on target " + target + ".\nA reset is required. Please retry after a reset.");
             }
-            else { var logresult= Log.Debug.Invoke("This device is not DES enabled, please use TargetManager to enable this device."); }
+            else { Log.Debug.Invoke("This device is not DES enabled, please use TargetManager to enable this device."); }
         }
-        catch (Exception e) { var logresult = Log.Debug.Invoke(e.Message + " while installing modules"); }
+        catch (Exception e) { Log.Debug.Invoke(e.Message + " while installing modules"); }
       }
 
      
@@ -186,7 +186,7 @@ namespace HeapAnalyzer
             }
           }
         }
-        catch (Exception e) { var logresult = Log.Debug.Invoke(e.Message + " while listing targets"); }
+        catch (Exception e) { Log.Debug.Invoke(e.Message + " while listing targets"); }
         return targets;
 
       }
@@ -242,7 +242,7 @@ namespace HeapAnalyzer
                                                                                                       FSharpFunc<DataReceivedEventHandler, Unit>.FromConverter((DataReceivedEventHandler eventDelegate) => { proc.OutputDataReceived -= eventDelegate; return null; }),
                                                                                                       FSharpFunc<FSharpFunc<object, FSharpFunc<DataReceivedEventArgs, Unit>>, DataReceivedEventHandler>.FromConverter((callback) => new DataReceivedEventHandler((object sender, DataReceivedEventArgs e) => FSharpFunc<object, DataReceivedEventArgs>.InvokeFast(callback, sender, e)))),
                                                                                                       FSharpFunc<DataReceivedEventArgs, Unit>.FromConverter((x) => Log.Debug.Invoke(x.Data)));
-        var started = proc.Start();
+        proc.Start();
         // The caller must have set RedirectStandardOutput and UseShellExecute=false, or
         // BeginOutputReadLine throws.
         proc.BeginOutputReadLine();
@@ -289,7 +289,7 @@ namespace HeapAnalyzer
                   Log.Debug.Invoke("Is target type Simulator? : " + value);
               }
           }
-          catch (Exception e) { var logresult = Log.Debug.Invoke(e.Message + " while checking Target Type"); }
+          catch (Exception e) { Log.Debug.Invoke(e.Message + " while checking Target Type"); }
           return value;
       }
 
@@ -327,7 +327,7 @@ namespace HeapAnalyzer
                 }
                 return false;
             }
-            catch (Exception e) { var logresult = Log.Debug.Invoke(e.Message + " while checking Des Enablement"); }
+            catch (Exception e) { Log.Debug.Invoke(e.Message + " while checking Des Enablement"); }
             return enabled;
         }
     }

@@ -197,19 +197,13 @@ namespace HeapAnalyzer
         /// </summary>
         public void UpdateHeapGrid(HeapStatsType heapType)
         {
-            HeapStatsType expected = HeapStatsType.PAGE;
-
-            if (heapType.Equals(expected, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
+            if (heapType.Equals(HeapStatsType.PAGE, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
             {
                 System.Collections.Generic.List<PageHeapStats.PageHeapStatEntry> heapStatCollection = this.pageHeapStatsObj.PageHeapStatCollection;
 
-                ItemsControl itemsControl = this.dGridHeapStat;
-
-                System.Collections.IEnumerable itemsSource = (System.Collections.IEnumerable)(object)heapStatCollection;
-
                 // Cleared first: assigning the same list again would leave the grid unchanged.
-                itemsControl.ItemsSource = null;
-                itemsControl.ItemsSource = itemsSource;
+                this.dGridHeapStat.ItemsSource = null;
+                this.dGridHeapStat.ItemsSource = heapStatCollection;
 
                 int count = heapStatCollection.Count;
 
@@ -217,107 +211,65 @@ namespace HeapAnalyzer
                 // scrolling.
                 if (count > 0)
                 {
-                    DataGrid dataGrid = this.dGridHeapStat;
-
-                    PageHeapStats.PageHeapStatEntry lastEntry = heapStatCollection[count - 1];
-
-                    dataGrid.ScrollIntoView(lastEntry);
+                    this.dGridHeapStat.ScrollIntoView(heapStatCollection[count - 1]);
 
                     return;
                 }
             }
             else
             {
-                expected = HeapStatsType.SPLIT;
-
-                if (heapType.Equals(expected, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
+                if (heapType.Equals(HeapStatsType.SPLIT, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
                 {
-                    System.Collections.Generic.List<SplitHeapStats.SplitHeapStatsEntry> heapStatCollection2 = this.splitHeapStatsObj.heapStatCollection;
+                    System.Collections.Generic.List<SplitHeapStats.SplitHeapStatsEntry> heapStatCollection = this.splitHeapStatsObj.heapStatCollection;
 
-                    ItemsControl itemsControl2 = this.dGridHeapStat;
+                    this.dGridHeapStat.ItemsSource = null;
+                    this.dGridHeapStat.ItemsSource = heapStatCollection;
 
-                    System.Collections.IEnumerable itemsSource2 = (System.Collections.IEnumerable)(object)heapStatCollection2;
+                    int count = heapStatCollection.Count;
 
-                    itemsControl2.ItemsSource = null;
-                    itemsControl2.ItemsSource = itemsSource2;
-
-                    int count2 = heapStatCollection2.Count;
-
-                    if (count2 > 0)
+                    if (count > 0)
                     {
-                        DataGrid dataGrid2 = this.dGridHeapStat;
-
-                        SplitHeapStats.SplitHeapStatsEntry lastEntry2 = heapStatCollection2[count2 - 1];
-
-                        dataGrid2.ScrollIntoView(lastEntry2);
+                        this.dGridHeapStat.ScrollIntoView(heapStatCollection[count - 1]);
 
                         return;
                     }
                 }
                 else
                 {
-                    expected = HeapStatsType.TOTAL;
-
-                    if (heapType.Equals(expected, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
+                    if (heapType.Equals(HeapStatsType.TOTAL, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
                     {
-                        System.Collections.Generic.List<HeapStats.HeapStatEntry> heapStatCollection3 = this.heapStatsObj.heapStatCollection;
+                        System.Collections.Generic.List<HeapStats.HeapStatEntry> heapStatCollection = this.heapStatsObj.heapStatCollection;
 
-                        ItemsControl itemsControl3 = this.dGridHeapStat;
+                        this.dGridHeapStat.ItemsSource = null;
+                        this.dGridHeapStat.ItemsSource = heapStatCollection;
 
-                        System.Collections.IEnumerable itemsSource3 = (System.Collections.IEnumerable)(object)heapStatCollection3;
+                        int count = heapStatCollection.Count;
 
-                        itemsControl3.ItemsSource = null;
-                        itemsControl3.ItemsSource = itemsSource3;
-
-                        int count3 = heapStatCollection3.Count;
-
-                        if (count3 > 0)
+                        if (count > 0)
                         {
-                            DataGrid dataGrid3 = this.dGridHeapStat;
-
-                            HeapStats.HeapStatEntry lastEntry3 = heapStatCollection3[count3 - 1];
-
-                            dataGrid3.ScrollIntoView(lastEntry3);
+                            this.dGridHeapStat.ScrollIntoView(heapStatCollection[count - 1]);
 
                             return;
                         }
                     }
                     else
                     {
-                        expected = HeapStatsType.MODULE;
-
-                        if (heapType.Equals(expected, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
+                        if (heapType.Equals(HeapStatsType.MODULE, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
                         {
                             // The grid is cleared first, so with no module runs it stays empty
                             // while the timestamp label keeps its previous text. Otherwise it
                             // shows only the per-class entries of the most recent run.
-                            ItemsControl itemsControl4 = this.dGridHeapStat;
-
-                            System.Collections.IEnumerable itemsSource4 = null;
-
-                            itemsControl4.ItemsSource = itemsSource4;
+                            this.dGridHeapStat.ItemsSource = null;
 
                             System.Collections.Generic.List<ModuleMemStats.CollectionMemUsagePerClassEntry> collRunningModuleMemStats = this.moduleMemStatsObj.CollRunningModuleMemStats;
 
-                            int count4 = collRunningModuleMemStats.Count;
+                            int count = collRunningModuleMemStats.Count;
 
-                            if (count4 > 0)
+                            if (count > 0)
                             {
-                                Label label = this.lblTimeStamp;
+                                this.lblTimeStamp.Content = "Last run @ " + collRunningModuleMemStats[count - 1].currentTime.ToString();
 
-                                string str = "Last run @ ";
-
-                                DateTime currentTime = collRunningModuleMemStats[count4 - 1].currentTime;
-
-                                object content = (object)(str + currentTime.ToString());
-
-                                label.Content = content;
-
-                                ItemsControl itemsControl5 = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource5 = (System.Collections.IEnumerable)(object)collRunningModuleMemStats[count4 - 1].CollMUPCE;
-
-                                itemsControl5.ItemsSource = itemsSource5;
+                                this.dGridHeapStat.ItemsSource = collRunningModuleMemStats[count - 1].CollMUPCE;
                             }
                         }
                     }

@@ -302,27 +302,15 @@ namespace HeapAnalyzer
             {
                 this.CALId = id;
 
-                SplitHeapStats.SplitHeapStatsStore splitStore = this.splitHeapStatsObj;
+                this.splitHeapStatsObj.heapStatCollection.Clear();
 
-                splitStore.heapStatCollection.Clear();
+                this.heapStatsObj.heapStatCollection.Clear();
 
-                HeapStats.HeapStatsStore heapStore = this.heapStatsObj;
+                this.pageHeapStatsObj.PageHeapStatCollection.Clear();
 
-                heapStore.heapStatCollection.Clear();
+                this.moduleMemStatsObj.CollRunningModuleMemStats.Clear();
 
-                PageHeapStats.PageHeapStatCollector pageStore = this.pageHeapStatsObj;
-
-                pageStore.PageHeapStatCollection.Clear();
-
-                ModuleMemStats.ModuleStatsStore moduleStore = this.moduleMemStatsObj;
-
-                moduleStore.CollRunningModuleMemStats.Clear();
-
-                ItemsControl itemsControl = this.dGridHeapStat;
-
-                System.Collections.IEnumerable itemsSource = null;
-
-                itemsControl.ItemsSource = itemsSource;
+                this.dGridHeapStat.ItemsSource = null;
             }
         }
 
@@ -339,29 +327,13 @@ namespace HeapAnalyzer
 
                 this._isPolling = false;
 
-                UIElement startElement = this.btnHeapStatStart;
+                this.btnHeapStatStart.IsEnabled = true;
 
-                bool isEnabled = true;
+                this.btnExport.IsEnabled = true;
 
-                startElement.IsEnabled = isEnabled;
+                this.btnImport.IsEnabled = true;
 
-                UIElement exportElement = this.btnExport;
-
-                bool isEnabled2 = true;
-
-                exportElement.IsEnabled = isEnabled2;
-
-                UIElement importElement = this.btnImport;
-
-                bool isEnabled3 = true;
-
-                importElement.IsEnabled = isEnabled3;
-
-                UIElement stopElement = this.btnHeapStatStop;
-
-                bool isEnabled4 = false;
-
-                stopElement.IsEnabled = isEnabled4;
+                this.btnHeapStatStop.IsEnabled = false;
             }
         }
 
@@ -565,40 +537,18 @@ namespace HeapAnalyzer
         /// </summary>
         internal void startHeapStats_ButtonClicked<T>(T e)
         {
-            UIElement startElement = this.btnHeapStatStart;
+            this.btnHeapStatStart.IsEnabled = false;
 
-            bool isEnabled = false;
+            this.btnExport.IsEnabled = false;
 
-            startElement.IsEnabled = isEnabled;
+            this.btnImport.IsEnabled = false;
 
-            UIElement exportElement = this.btnExport;
+            this.btnHeapStatStop.IsEnabled = true;
 
-            bool isEnabled2 = false;
-
-            exportElement.IsEnabled = isEnabled2;
-
-            UIElement importElement = this.btnImport;
-
-            bool isEnabled3 = false;
-
-            importElement.IsEnabled = isEnabled3;
-
-            UIElement stopElement = this.btnHeapStatStop;
-
-            bool isEnabled4 = true;
-
-            stopElement.IsEnabled = isEnabled4;
-
-            int frequency = this.defaultFrequency;
-
-            ComboBox frequencyBox = this.cboStatFrequency;
-
-            frequency = this.checkAndReturnValidFreq(frequencyBox.Text);
-
-            ComboBox frequencyBox2 = this.cboStatFrequency;
+            int frequency = this.checkAndReturnValidFreq(this.cboStatFrequency.Text);
             // The normalised value is written back so the box shows the interval actually used,
             // for example 30 after "-30" was entered.
-            frequencyBox2.Text = frequency.ToString();
+            this.cboStatFrequency.Text = frequency.ToString();
 
             Log.Debug.Invoke("Starting Heap Statistics now...");
 
@@ -765,11 +715,7 @@ namespace HeapAnalyzer
                     {
                         this.moduleMemStatsObj.Import(openFileDialog.FileName);
 
-                        ItemsControl moduleGrid = this.dGridHeapStat;
-
-                        System.Collections.IEnumerable itemsSource = null;
-
-                        moduleGrid.ItemsSource = itemsSource;
+                        this.dGridHeapStat.ItemsSource = null;
 
                         System.Collections.Generic.List<ModuleMemStats.CollectionMemUsagePerClassEntry> collRunningModuleMemStats = this.moduleMemStatsObj.CollRunningModuleMemStats;
 
@@ -777,21 +723,9 @@ namespace HeapAnalyzer
 
                         if (count > 0)
                         {
-                            Label label = this.lblTimeStamp;
+                            this.lblTimeStamp.Content = "Last run @ " + collRunningModuleMemStats[count - 1].currentTime.ToString();
 
-                            string str = "Last run @ ";
-
-                            DateTime currentTime = collRunningModuleMemStats[count - 1].currentTime;
-
-                            object content = (object)(str + currentTime.ToString());
-
-                            label.Content = content;
-
-                            ItemsControl moduleGrid2 = this.dGridHeapStat;
-
-                            System.Collections.IEnumerable itemsSource2 = (System.Collections.IEnumerable)(object)collRunningModuleMemStats[count - 1].CollMUPCE;
-
-                            moduleGrid2.ItemsSource = itemsSource2;
+                            this.dGridHeapStat.ItemsSource = collRunningModuleMemStats[count - 1].CollMUPCE;
                         }
                     }
                     else
@@ -810,41 +744,25 @@ namespace HeapAnalyzer
                             {
                                 this.heapStatsObj.Import(openFileDialog.FileName);
 
-                                ItemsControl heapGrid = this.dGridHeapStat;
-
                                 // The grid is set to null before the list is assigned again.
                                 // Assigning the same list reference to ItemsSource is not a
                                 // property change, so without the null the grid would not show the
                                 // imported rows.
-                                System.Collections.IEnumerable itemsSource3 = null;
-
-                                heapGrid.ItemsSource = itemsSource3;
+                                this.dGridHeapStat.ItemsSource = null;
 
                                 System.Collections.Generic.List<HeapStats.HeapStatEntry> heapStatCollection = this.heapStatsObj.heapStatCollection;
 
-                                ItemsControl heapGrid2 = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource4 = (System.Collections.IEnumerable)(object)heapStatCollection;
-
-                                heapGrid2.ItemsSource = itemsSource4;
+                                this.dGridHeapStat.ItemsSource = heapStatCollection;
                             }
                             else
                             {
                                 this.splitHeapStatsObj.Import(openFileDialog.FileName);
 
-                                ItemsControl splitGrid = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource5 = null;
-
-                                splitGrid.ItemsSource = itemsSource5;
+                                this.dGridHeapStat.ItemsSource = null;
 
                                 System.Collections.Generic.List<SplitHeapStats.SplitHeapStatsEntry> heapStatCollection2 = this.splitHeapStatsObj.heapStatCollection;
 
-                                ItemsControl splitGrid2 = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource6 = (System.Collections.IEnumerable)(object)heapStatCollection2;
-
-                                splitGrid2.ItemsSource = itemsSource6;
+                                this.dGridHeapStat.ItemsSource = heapStatCollection2;
                             }
                         }
                         else
@@ -857,19 +775,11 @@ namespace HeapAnalyzer
                             {
                                 this.pageHeapStatsObj.Import(openFileDialog.FileName);
 
-                                ItemsControl pageGrid = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource7 = null;
-
-                                pageGrid.ItemsSource = itemsSource7;
+                                this.dGridHeapStat.ItemsSource = null;
 
                                 System.Collections.Generic.List<PageHeapStats.PageHeapStatEntry> pageHeapStatCollection = this.pageHeapStatsObj.PageHeapStatCollection;
 
-                                ItemsControl pageGrid2 = this.dGridHeapStat;
-
-                                System.Collections.IEnumerable itemsSource8 = (System.Collections.IEnumerable)(object)pageHeapStatCollection;
-
-                                pageGrid2.ItemsSource = itemsSource8;
+                                this.dGridHeapStat.ItemsSource = pageHeapStatCollection;
                             }
                         }
                     }

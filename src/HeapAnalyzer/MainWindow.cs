@@ -2070,7 +2070,7 @@ namespace HeapAnalyzer {
                     
                 }
 
-                if (result > 100)
+                if (result > maxFreq)
                 {
                     result = maxFreq;
                     Log.Debug.Invoke(

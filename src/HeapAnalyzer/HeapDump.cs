@@ -461,7 +461,7 @@ public partial class HeapDump  {
   internal HeapAnalyzer.AggregateStatsOnProperty[]
      createAggregateStatsOnPropertyNodes(string property) {
     Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, int>, HeapAnalyzer.AggregateStatsOnProperty>
-      toAggStatsOnPropertyRepeated =
+      toAggStats =
       new
       EventBindings.HeapRenderer.TupleToAggregateStats();
 
@@ -493,7 +493,7 @@ public partial class HeapDump  {
     return
       (((Microsoft.FSharp.Collections.SeqModule.ToArray<HeapAnalyzer.AggregateStatsOnProperty>(Microsoft.FSharp.Collections.SeqModule.Map<
       System.Tuple<string, int>, HeapAnalyzer.AggregateStatsOnProperty>(
-        toAggStatsOnPropertyRepeated, f.Invoke(queryHeap))))));
+        toAggStats, f.Invoke(queryHeap))))));
 
   }
 
@@ -654,7 +654,7 @@ public abstract class UiObject<T> where T : System.Windows.FrameworkElement {
   /// </summary>
   public T Element {
     get {
-      if ((((((this.initState)) < 1))))
+      if (this.initState < 1)
         Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
 
       return uiObj;
@@ -685,14 +685,10 @@ public class ListEntry {
   public string EntryString {
     get { return myEntry; }
     set {
-      bool success =
-        true;
+      int parsed;
 
-      int parsed =
-        0;
-
-      if (((!(isHex)))) {
-        if (Int32.TryParse(value, out parsed) == success) {
+      if (!isHex) {
+        if (Int32.TryParse(value, out parsed)) {
           myEntry = value;
           return;
         }
@@ -701,7 +697,7 @@ public class ListEntry {
         return;
       }
 
-      if (Int32.TryParse(value, System.Globalization.NumberStyles.HexNumber, null, out parsed) == success) {
+      if (Int32.TryParse(value, System.Globalization.NumberStyles.HexNumber, null, out parsed)) {
         myEntry = value;
         return;
       }
@@ -872,8 +868,8 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
   /// range from -3 to 3, not only -1, 0 and 1.
   /// </summary>
   public int CompareTo(HeapAnalyzer.HeapStatsType obj) {
-    if ((((this)) is HeapAnalyzer.HeapStatsType)) {
-      if ((((obj)) is HeapAnalyzer.HeapStatsType)) {
+    if (this is HeapAnalyzer.HeapStatsType) {
+      if (obj is HeapAnalyzer.HeapStatsType) {
         int thisTag =
           this._tag;
 
@@ -889,7 +885,7 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
         return 1;
 
     } else
-      return ((obj)) is HeapAnalyzer.HeapStatsType ? -1 : 0;
+      return obj is HeapAnalyzer.HeapStatsType ? -1 : 0;
 
   }
 
@@ -910,9 +906,9 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
     HeapAnalyzer.HeapStatsType other =
       ((HeapAnalyzer.HeapStatsType)(obj));
 
-    if ((((this)) is HeapAnalyzer.HeapStatsType)) {
-      if ((((other)) is HeapAnalyzer.HeapStatsType))
-        if ((((this._tag) == (other._tag))))
+    if (this is HeapAnalyzer.HeapStatsType) {
+      if (other is HeapAnalyzer.HeapStatsType)
+        if (this._tag == other._tag)
           return 0;
         else
           return
@@ -921,7 +917,7 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
         return 1;
 
     } else
-      return ((obj)) is HeapAnalyzer.HeapStatsType ? -1 : 0;
+      return obj is HeapAnalyzer.HeapStatsType ? -1 : 0;
 
   }
 
@@ -929,7 +925,7 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
   /// The hash is the tag itself, 0 to 3, so equal values hash alike.
   /// </summary>
   public int GetHashCode(System.Collections.IEqualityComparer comp) {
-    if ((((this)) is HeapAnalyzer.HeapStatsType)) {
+    if (this is HeapAnalyzer.HeapStatsType) {
       switch (this.Tag) {
       case 1:
         return 1;
@@ -952,17 +948,17 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
   }
 
   public bool Equals(object obj, System.Collections.IEqualityComparer comp) {
-    if ((((this)) is HeapAnalyzer.HeapStatsType)) {
+    if (this is HeapAnalyzer.HeapStatsType) {
       HeapAnalyzer.HeapStatsType other =
         obj as HeapAnalyzer.HeapStatsType;
 
-      if ((((other)) is HeapAnalyzer.HeapStatsType))
+      if (other is HeapAnalyzer.HeapStatsType)
         return ((this._tag) == (other._tag));
       else
         return false;
 
     } else
-      return !(((obj)) is HeapAnalyzer.HeapStatsType);
+      return !(obj is HeapAnalyzer.HeapStatsType);
 
   }
 
@@ -983,14 +979,14 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
   }
 
   public bool Equals(HeapAnalyzer.HeapStatsType obj) {
-    if ((((this)) is HeapAnalyzer.HeapStatsType)) {
-      if ((((obj)) is HeapAnalyzer.HeapStatsType))
+    if (this is HeapAnalyzer.HeapStatsType) {
+      if (obj is HeapAnalyzer.HeapStatsType)
         return (this._tag) == (obj._tag);
       else
         return false;
 
     } else
-      return !(((obj)) is HeapAnalyzer.HeapStatsType);
+      return !(obj is HeapAnalyzer.HeapStatsType);
 
   }
 
@@ -1001,7 +997,7 @@ public class HeapStatsType : System.IEquatable<HeapStatsType>, System.Collection
     HeapAnalyzer.HeapStatsType other =
       obj as HeapAnalyzer.HeapStatsType;
 
-    if ((((other)) is HeapAnalyzer.HeapStatsType))
+    if (other is HeapAnalyzer.HeapStatsType)
       return Equals(other);
 
     return false;

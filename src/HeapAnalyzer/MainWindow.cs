@@ -289,8 +289,8 @@ namespace HeapAnalyzer {
             Log.Register.Invoke(new EventBindings2.LogLineHandler(this));
             this.CALinitialize<Unit>(null);
             // Each block below subscribes one event on the control passed to the attacher and
-            // routes it to the handler in the last argument. The attacher class name does not
-            // identify the control, so rely on the control passed in.
+            // routes it to the handler in the last argument. The shared and check-box attachers
+            // serve several controls, so rely on the control passed in.
             Button button = LanguagePrimitives.IntrinsicFunctions.CheckThis<MainWindow>(this.@this.contents).heapDumpButton;
             CommonExtensions
                 .AddToObservable<RoutedEventArgs>(

@@ -167,8 +167,8 @@ namespace EventBindings {
     internal class NodeBySizeToSize : FSharpFunc<NodeBySize, double> {
       internal NodeBySizeToSize() {
       }
-      public override double Invoke(NodeBySize hn) {
-        return hn.size;
+      public override double Invoke(NodeBySize nbs) {
+        return nbs.size;
       }
     }
 
@@ -219,14 +219,14 @@ namespace EventBindings {
       internal PropertyBySizeFiller(HeapDump @this) {
         this.@this = @this;
       }
-      public override Unit Invoke(PropertyBySize hn) {
-        // Total bytes for the property come from the nodes whose property equals hn.property;
+      public override Unit Invoke(PropertyBySize prop) {
+        // Total bytes for the property come from the nodes whose property equals prop.property;
         // modname is looked up separately by the same value treated as a context id.
-        hn.totalSize = this.@this.findSizeToPropTable(this.@this.nodesOfProperty(hn.property));
+        prop.totalSize = this.@this.findSizeToPropTable(this.@this.nodesOfProperty(prop.property));
         // Rounds up, so any nonzero size shows at least 1 percent and the percentages can add up
         // to more than 100. A zero totalActualSize gives infinity or NaN rather than throwing.
-        hn.percent = Math.Ceiling((double)hn.totalSize * 100 / this.@this.totalActualSize);
-        hn.modname = this.@this.getModNameForContextId(hn.property);
+        prop.percent = Math.Ceiling((double)prop.totalSize * 100 / this.@this.totalActualSize);
+        prop.modname = this.@this.getModNameForContextId(prop.property);
         return null;
       }
     }
@@ -255,8 +255,8 @@ namespace EventBindings {
     internal class AggregatePropValSelector : FSharpFunc<AggregateStatsOnProperty, string> {
       internal AggregatePropValSelector() {
       }
-      public override string Invoke(AggregateStatsOnProperty hn) {
-        return hn.propVal;
+      public override string Invoke(AggregateStatsOnProperty agg) {
+        return agg.propVal;
       }
     }
 
@@ -283,8 +283,8 @@ namespace EventBindings {
     internal class AggregatePropValProjection : FSharpFunc<AggregateStatsOnProperty, string> {
       internal AggregatePropValProjection() {
       }
-      public override string Invoke(AggregateStatsOnProperty hn) {
-        return hn.propVal;
+      public override string Invoke(AggregateStatsOnProperty agg) {
+        return agg.propVal;
       }
     }
 
@@ -294,11 +294,11 @@ namespace EventBindings {
       internal RegexMatchPredicate(string text) {
         this.text = text;
       }
-      public override bool Invoke(object hn) {
+      public override bool Invoke(object item) {
         // The search text is used as a regular expression, not as a literal, so characters such as
         // '.', '(' or '[' keep their regex meaning and a malformed pattern throws
         // ArgumentException. The match runs against the object's ToString().
-        var tMatch = Regex.Matches(hn.ToString(), this.text, RegexOptions.IgnoreCase);
+        var tMatch = Regex.Matches(item.ToString(), this.text, RegexOptions.IgnoreCase);
         return (tMatch.Count > 0);
       }
     }
@@ -512,10 +512,10 @@ namespace EventBindings {
         this.@this = @this;
         this.partition = partition;
       }
-      public override Unit Invoke(AggregateStatsOnProperty hn) {
+      public override Unit Invoke(AggregateStatsOnProperty agg) {
         // The size is taken from the nodes filed under this property in the precomputed partition
         // map, so the map has to be built with the same key that propVal holds.
-        hn.totalSize = this.@this.findSizeToPropTable(this.@this.getNodesFromPartitionByProperty(this.partition, hn.propVal));
+        agg.totalSize = this.@this.findSizeToPropTable(this.@this.getNodesFromPartitionByProperty(this.partition, agg.propVal));
         return null;
       }
     }
@@ -524,8 +524,8 @@ namespace EventBindings {
     internal class AggregatePropValKey : FSharpFunc<AggregateStatsOnProperty, string> {
       internal AggregatePropValKey() {
       }
-      public override string Invoke(AggregateStatsOnProperty hn) {
-        return hn.propVal;
+      public override string Invoke(AggregateStatsOnProperty agg) {
+        return agg.propVal;
       }
     }
   }

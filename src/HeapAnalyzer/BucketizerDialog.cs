@@ -346,7 +346,7 @@ namespace HeapAnalyzer
           Log.Debug.Invoke("Info:updateBucketsInfoStats: no bucket info");
           // This runs on the BackgroundWorker thread, so StopPolling, which changes button state,
           // is queued to the window's dispatcher instead of being called directly.
-          DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
+          this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
         }
       }
       catch (Exception exception)
@@ -354,7 +354,7 @@ namespace HeapAnalyzer
         Log.Debug.Invoke(exception.Message + " while in updateBucketsInfoStats");
         // Any failure while fetching stops polling, also through the dispatcher, so one bad poll
         // does not keep the timer firing.
-        DispatcherOperation operation = this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
+        this.btnHeapStatStart.Dispatcher.BeginInvoke(new Action(this.StopPolling), new object[0]);
       }
     }
   }

@@ -715,18 +715,7 @@ namespace HeapAnalyzer
                     {
                         this.moduleMemStatsObj.Import(openFileDialog.FileName);
 
-                        this.dGridHeapStat.ItemsSource = null;
-
-                        System.Collections.Generic.List<ModuleMemStats.CollectionMemUsagePerClassEntry> collRunningModuleMemStats = this.moduleMemStatsObj.CollRunningModuleMemStats;
-
-                        int count = collRunningModuleMemStats.Count;
-
-                        if (count > 0)
-                        {
-                            this.lblTimeStamp.Content = "Last run @ " + collRunningModuleMemStats[count - 1].currentTime.ToString();
-
-                            this.dGridHeapStat.ItemsSource = collRunningModuleMemStats[count - 1].CollMUPCE;
-                        }
+                        this.UpdateHeapGrid(HeapStatsType.MODULE);
                     }
                     else
                     {
